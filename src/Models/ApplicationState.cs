@@ -21,3 +21,28 @@ namespace RingToneMaker.Models
     event ApplicationStateDelgate Closing;
   }
 }
+
+namespace RingToneMaker.Models
+{
+  using Microsoft.Phone.Shell;
+
+  /// <summary>
+  /// Passes on the lifetime events of PhoneApplicationService.
+  /// </summary>
+  public class ApplicationStateImp : IApplicationState
+  {
+    public event ApplicationStateDelgate Launching;
+    public event ApplicationStateActivateDelgate Activated;
+    public event ApplicationStateDelgate Deactivated;
+    public event ApplicationStateDelgate Closing;
+
+    public ApplicationStateImp()
+    {
+      PhoneApplicationService service = PhoneApplicationService.Current;
+      service.Launching += (s, e) => { if (Launching != null) Launching(); };
+      service.Activated += (s, e) => { if (Activated != null) Activated(this, new ApplicationStateActivateEventArgs(e.IsApplicationInstancePreserved)); };
+      service.Deactivated += (s, e) => { if (Deactivated != null) Deactivated(); };
+      service.Closing += (s, e) => { if (Closing != null) Closing(); };
+    }
+  }
+}

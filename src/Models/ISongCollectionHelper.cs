@@ -151,7 +151,7 @@ namespace RingToneMaker.Models
                     ListItemMetaData listItemData = new ListItemMetaData();
                     // The count is looked up by the playlist's position in enumeration order, so
                     // index must advance in step with the foreach.
-                    int count1 = WPRunTime.GetCountOfSelectedCat(RingtoneMakerRuntime.TMusicCatKey.playlist, index);
+                    int count1 = WPRunTime.GetCountOfSelectedCat(RingtoneMakerRuntime.TMusicCatKey.EnumMusicCat_PlayList, index);
                     listItemData.ItemIndex = index++;
                     // A count of one gets the singular text. Zero and counts above one get the
                     // plural text with the number filled in. Negative counts leave ExtraObject

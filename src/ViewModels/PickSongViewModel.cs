@@ -333,7 +333,7 @@ namespace RingToneMaker.ViewModels
         /// <summary>
         /// Popuates all pivot items with information from the current library
         /// </summary>
-        public void LoadData(bool loadAll)
+        public void LoadData(bool isAppStarting = true)
 		{
             RingtoneMakerLogger.LogWhen(RingtoneMakerLogger.LogTiming.Enter);
             RingtoneMakerLogger.LogCurrentMemoryUsage(RingtoneMakerLogger.LogTiming.Enter);
@@ -343,9 +343,9 @@ namespace RingToneMaker.ViewModels
             // follow the user's language.
             Song = AlphaKeyGroup<ListItemMetaData>.CreateGroups(songCollection.PivotItemSongs,
                     System.Threading.Thread.CurrentThread.CurrentCulture, (ListItemMetaData s) => { return s.ItemTitle; }, true);
-            // When loadAll is false only the song list is rebuilt; genres, artists, playlists and
+            // When isAppStarting is false only the song list is rebuilt; genres, artists, playlists and
             // albums keep their previous contents.
-            if (loadAll)
+            if (isAppStarting)
             {
                 Genres = AlphaKeyGroup<ListItemMetaData>.CreateGroups(songCollection.PivotItemGenres,
                        System.Threading.Thread.CurrentThread.CurrentCulture, (ListItemMetaData l) => { return l.ItemTitle; }, true);
@@ -386,13 +386,13 @@ namespace RingToneMaker.ViewModels
             {
                 // The path and end time are read by index from the runtime, so the index must
                 // match the song in the runtime's own list.
-                SelectedSongPath = WPRunTime.GetIndexedStringAttribute(TSongStringAttribute.EditPath, index);
+                SelectedSongPath = WPRunTime.GetIndexedStringAttribute(TSongStringAttribute.EnumSongStringAttribute_FileName, index);
                 // The path is stored both here and on the shared collection so other view models
                 // can read the selection.
                 songCollection.SelectedSongPath = SelectedSongPath;
 
                 // Get truncate point
-                int truncPoint = WPRunTime.GetIndexedIntAttribute(TSongIntAttribute.EndPlayTime, index);
+                int truncPoint = WPRunTime.GetIndexedIntAttribute(TSongIntAttribute.EnumSongIntAttribute_Length, index);
 
                 // Get file name and set
                 StripInformation(truncPoint);

@@ -201,7 +201,7 @@ namespace RingToneMaker.ViewModels
              set
              {
                  _album_songs = value;
-                 NotifyPropertyChanged("Genre_Songs");
+                 NotifyPropertyChanged("Album_Songs");
                  // This applies the same empty rule as Item_Songs, so whichever list was assigned
                  // last decides NoSongAvailable.
                  bool noSongAvailable = (_album_songs.Count == 0) || (_album_songs.Where(n => n.Count == 0).Count() == _album_songs.Count);
@@ -424,7 +424,7 @@ namespace RingToneMaker.ViewModels
                         Index = songCollection.TheArtist.selectedArtistIndex;
                         return songCollection.CurrentLib.Artists[Index].Songs[theSongIndex];
                     }
-                    else if (ArtistPivotItemtype.EnumitemArtistAlbums == songCollection.ArtistSubType)
+                    else if (ArtistPivotItemtype.EnumItemArtistAlbumes == songCollection.ArtistSubType)
                     {
                         int artistIndex, albumIndex, songIndex;
                         artistIndex = songCollection.TheArtist.selectedArtistIndex;
@@ -464,7 +464,7 @@ namespace RingToneMaker.ViewModels
                     {
                         int SongArtistSongsCountInCat = songCollection.TheArtist.selectedArtist.Songs.Count;
                     }
-                    else if (songCollection.ArtistSubType == ArtistPivotItemtype.EnumitemArtistAlbums)
+                    else if (songCollection.ArtistSubType == ArtistPivotItemtype.EnumItemArtistAlbumes)
                     {
                         IsAlbumSongsList = true;
                         int j = songCollection.TheArtist.selectedArtistIndex;

@@ -15,7 +15,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using System.Windows.Navigation;
-using RingToneMaker.Core.ViewModel;
+using RingToneMaker.ViewModels;
 using RingToneMaker.Models;
 using RingToneMaker.Utils;
 using Microsoft.Xna.Framework.Media;

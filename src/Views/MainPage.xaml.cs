@@ -39,6 +39,7 @@ namespace RingToneMaker.Views
             // Runs after InitializeComponent because it changes named elements' margins and
             // visibility.
             UpdateUIAndGDR3Check();
+            CreateApplicationBar();
 
             // The driver check and progress setup wait for Loaded; the view model is assigned in
             // OnNavigatedTo, which comes before Loaded.
@@ -81,7 +82,6 @@ namespace RingToneMaker.Views
             
             // Create a new application bar item and add it to the page's ApplicationBar.ItemCollection.
             var settingMenu = new ApplicationBarMenuItem("setting");
-            // Not called anywhere shown, so the page gets no application bar from here.
             settingMenu.Click += (o, e) => Navigate(new Uri("/Views/SettingPage.xaml", UriKind.RelativeOrAbsolute), NavigationPage.EffectType.SlideDown);
             applicationBar.MenuItems.Add(settingMenu);
 

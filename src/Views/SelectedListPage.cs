@@ -74,10 +74,10 @@ namespace RingToneMaker.Views
 
             else
             {
-                // The index is also stored on the artist only when the artist pivot is showing one
-                // artist's songs.
+                // The index is also stored on the artist when the list shows one of the artist's
+                // albums, the case where GetSong reads it.
                 if (ViewModel.songCollection.SelectedItemType == PivotItemtype.EnumItemArtist &&
-                    ViewModel.songCollection.ArtistSubType == ArtistSubItemType.EnumItemArtist)
+                    ViewModel.songCollection.ArtistSubType == ArtistPivotItemtype.EnumItemArtistAlbumes)
                 {
                     ViewModel.songCollection.TheArtist.selectedArtist_song_index = selectedItem.MusicIndex;
                 }

@@ -19,6 +19,17 @@ namespace RingToneMaker.Views
         public SettingPage()
         {
           InitializeComponent();
+
+          // Shows the stored network setting; a change is stored at once.
+          networkSetting.IsChecked = appSetting.NacEnabled;
+          networkSetting.Checked += (o, e) => StoreNetworkSetting(true);
+          networkSetting.Unchecked += (o, e) => StoreNetworkSetting(false);
+        }
+
+        private void StoreNetworkSetting(bool enabled)
+        {
+          appSetting[ApplicationSettingsImp.NacEnabledKey] = enabled;
+          appSetting.Save();
         }
     }
 
