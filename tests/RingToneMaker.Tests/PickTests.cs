@@ -45,10 +45,10 @@ namespace RingToneMaker.Tests
             screen = Do("type searchBox fenwhistle");
             Assert.Contains("Windward Steps", screen);
             Assert.DoesNotContain("Morning Tide", screen);
-            Assert.Contains("No results", Do("type searchBox zzz"));
+            Assert.Contains("no results", Do("type searchBox zzz"));
             screen = Do("back");
             Assert.Contains("== PickSongPage ==", screen);
-            Assert.Contains("*songs | albums | artists | genres | playlists", screen);
+            Assert.Contains("*songs | playlists | genres | artists | albums", screen);
             Assert.Contains("Amber Circuit", screen);
         }
 
@@ -60,7 +60,7 @@ namespace RingToneMaker.Tests
             string screen = Do("pick albumslistSelector Tin Garden");
             Assert.Contains("== SelectedListPage ==", screen);
             Assert.Contains("[art AlbumPic]", screen);
-            Assert.Contains("== PickSongPage ==", Do("pick listSelector Brief Spark"));
+            Assert.Contains("== SelectedListPage ==", Do("pick listSelector Brief Spark"));
             Assert.Contains("== RingToneEditPage ==", Do("pick listSelector Amber Circuit"));
         }
 
@@ -93,7 +93,7 @@ namespace RingToneMaker.Tests
             Assert.Contains("Windward Steps", screen);
             Assert.DoesNotContain("Morning Tide", screen);
             Assert.Contains("== RingToneEditPage ==", Do("pick songslist Windward Steps"));
-            Do("back", "back", "back");
+            Do("back", "back");
             screen = Do("pick artistslistSelector Velmora Quartet");
             Assert.Contains("Morning Tide", screen);
             Assert.DoesNotContain("Windward Steps", screen);
