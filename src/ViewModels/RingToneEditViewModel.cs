@@ -1330,10 +1330,10 @@ namespace RingToneMaker.ViewModels
 
                         if (RingtoneExt == ".m4r")
                         {
-                            // Integer division runs first, so the whole seconds of _newDuration
-                            // are rescaled. For example, 1,440,000 / 48000 = 30, and 30 × 90000 =
-                            // 2,700,000.
-                            _newDurationM4r = (UInt64)(_newDuration / 48000) * 90000;
+                            // _newDuration is rescaled from 48000 to 90000 units, multiplying
+                            // first so no fraction of a second is lost. For example, 479,232 ×
+                            // 90000 / 48000 = 898,560.
+                            _newDurationM4r = (UInt64)_newDuration * 90000 / 48000;
                             InsertUInt32(_dataBuffer, (UInt32)_newDurationM4r, ref temp);
                         }
                         else
@@ -1361,7 +1361,7 @@ namespace RingToneMaker.ViewModels
 
                         if (RingtoneExt == ".m4r")
                         {
-                            _newDurationM4r = (UInt64)(_newDuration / 48000) * 90000;
+                            _newDurationM4r = (UInt64)_newDuration * 90000 / 48000;
                             InsertUInt32(_dataBuffer, (UInt32)_newDurationM4r, ref temp);
                         }
                         else
@@ -2865,11 +2865,11 @@ namespace RingToneMaker.ViewModels
             long EndBytePos = 0;
             bool retVal = false;
 
-            // The cut is measured in frames at a fixed 42 per second. For example, 5 to 20 seconds
-            // gives frames 210 to 840.
-            int startFrm = start * 42, endFrm = end * 42;
+            // The cut is measured in frames at a fixed 43 per second (44100 / 1024 is about 43.07).
+            // For example, 5 to 20 seconds gives frames 215 to 860.
+            int startFrm = start * 43, endFrm = end * 43;
 
-            if (AACFrameCount(inputFilename) < 0)
+            if (AACFrameCount(inputFilename) <= 0)
             {
                 return retVal;
             }

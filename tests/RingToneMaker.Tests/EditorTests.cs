@@ -73,7 +73,7 @@ namespace RingToneMaker.Tests
                 Assert.Equal(0xff, ringtone[i]);
                 i += ((ringtone[i + 3] & 3) << 11) | (ringtone[i + 4] << 3) | (ringtone[i + 5] >> 5);
             }
-            Assert.Equal(10 * 42, frames);
+            Assert.Equal(10 * 43, frames);
         }
 
         [Fact]

@@ -56,8 +56,8 @@ namespace RingToneMaker.Tests
         public void AlbumShowsItsSongsWithArt()
         {
             OpenPicker();
-            Assert.Contains("Tin Garden - The Copper Finches [art]", Do("pivot PivotItemAlbums"));
-            string screen = Do("pick albumslistSelector Tin Garden");
+            Assert.Contains("Tinleaf Garden - The Copper Finches [art]", Do("pivot PivotItemAlbums"));
+            string screen = Do("pick albumslistSelector Tinleaf Garden");
             Assert.Contains("== SelectedListPage ==", screen);
             Assert.Contains("[art AlbumPic]", screen);
             Assert.Contains("== SelectedListPage ==", Do("pick listSelector Brief Spark"));
@@ -97,7 +97,7 @@ namespace RingToneMaker.Tests
             screen = Do("pick artistslistSelector Velmora Quartet");
             Assert.Contains("Morning Tide", screen);
             Assert.DoesNotContain("Windward Steps", screen);
-            screen = Do("pivot artistAlbums", "pick albumslist Night Ferry");
+            screen = Do("pivot artistAlbums", "pick albumslist Lamplit Ferry");
             Assert.Contains("Gentle Static", screen);
             Assert.Contains("Gentle Static", Do("pick listSelector Gentle Static"));
             Assert.Contains("== RingToneEditPage ==", Phone.Screen());
