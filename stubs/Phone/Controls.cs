@@ -19,7 +19,6 @@ namespace System.Windows.Controls
         public Brush Background { get; set; }
         public Brush Foreground { get; set; }
         public bool IsEnabled { get; set; } = true;
-        public double FontSize { get; set; }
 
         public bool Focus() { return true; }
     }
@@ -151,26 +150,6 @@ namespace System.Windows.Controls
     {
     }
 
-    public class Border : FrameworkElement
-    {
-        private UIElement child;
-
-        public Brush Background { get; set; }
-
-        public UIElement Child
-        {
-            get { return child; }
-            set { child = value; Adopt(value); }
-        }
-
-        public override IEnumerable<object> LogicalChildren
-        {
-            get { if (child != null) yield return child; }
-        }
-
-        internal override void AddContent(object content) { Child = (UIElement)content; }
-    }
-
     public class TextBlock : FrameworkElement
     {
         public InlineCollection Inlines { get; } = new InlineCollection();
@@ -257,10 +236,6 @@ namespace System.Windows.Controls
         public Uri Source { get; set; }
         public TimeSpan Position { get; set; }
         public MediaElementState CurrentState { get; private set; }
-        public bool AutoPlay { get; set; }
-
-        public event RoutedEventHandler MediaOpened;
-        public event RoutedEventHandler CurrentStateChanged;
 
         /// <summary>
         /// Reads the whole stream, since the caller may close it right after.
@@ -272,33 +247,26 @@ namespace System.Windows.Controls
             source = copy.ToArray();
             Source = new Uri("stream://media", UriKind.Absolute);
             Position = TimeSpan.Zero;
-            ChangeState(MediaElementState.Stopped);
-            MediaOpened?.Invoke(this, new RoutedEventArgs());
+            CurrentState = MediaElementState.Stopped;
         }
 
         public void Play()
         {
             if (source != null)
             {
-                ChangeState(MediaElementState.Playing);
+                CurrentState = MediaElementState.Playing;
             }
         }
 
         public void Pause()
         {
-            ChangeState(MediaElementState.Paused);
+            CurrentState = MediaElementState.Paused;
         }
 
         public void Stop()
         {
             Position = TimeSpan.Zero;
-            ChangeState(MediaElementState.Stopped);
-        }
-
-        private void ChangeState(MediaElementState state)
-        {
-            CurrentState = state;
-            CurrentStateChanged?.Invoke(this, new RoutedEventArgs());
+            CurrentState = MediaElementState.Stopped;
         }
     }
 
@@ -315,10 +283,6 @@ namespace System.Windows.Controls
     }
 
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
-
-    public class TextChangedEventArgs : RoutedEventArgs
-    {
-    }
 }
 
 namespace System.Windows.Controls.Primitives
@@ -372,13 +336,10 @@ namespace System.Windows.Media
     public static class Colors
     {
         public static Color White { get { return Color.FromArgb(0xff, 0xff, 0xff, 0xff); } }
-        public static Color Black { get { return Color.FromArgb(0xff, 0, 0, 0); } }
-        public static Color Transparent { get { return Color.FromArgb(0, 0xff, 0xff, 0xff); } }
     }
 
     public class Brush : DependencyObject
     {
-        public double Opacity { get; set; } = 1.0;
     }
 
     public class SolidColorBrush : Brush

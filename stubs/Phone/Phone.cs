@@ -75,7 +75,6 @@ namespace System.Windows.Navigation
 
         public bool CanGoBack { get { return frame.CanGoBack; } }
         public IEnumerable<JournalEntry> BackStack { get { return frame.BackStack; } }
-        public Uri CurrentSource { get { return frame.CurrentSource; } }
 
         public bool Navigate(Uri source) { return frame.Navigate(source); }
         public void GoBack() { frame.GoBack(); }
@@ -114,7 +113,6 @@ namespace Microsoft.Phone.Controls
         }
 
         public event NavigatedEventHandler Navigated;
-        public event NavigationFailedEventHandler NavigationFailed;
 
         public bool Navigate(Uri source)
         {
@@ -145,20 +143,7 @@ namespace Microsoft.Phone.Controls
             {
                 return;
             }
-            PhoneApplicationPage page;
-            try
-            {
-                page = (PhoneApplicationPage)XamlLoader.CreatePage(source);
-            }
-            catch (Exception e)
-            {
-                if (NavigationFailed == null)
-                {
-                    throw;
-                }
-                NavigationFailed(this, new NavigationFailedEventArgs(source, e));
-                return;
-            }
+            var page = (PhoneApplicationPage)XamlLoader.CreatePage(source);
             if (oldPage != null)
             {
                 backStack.Add(Tuple.Create(CurrentSource, oldPage));
@@ -220,20 +205,6 @@ namespace Microsoft.Phone.Controls
         }
     }
 
-    public class NavigationFailedEventArgs : EventArgs
-    {
-        public NavigationFailedEventArgs(Uri uri, Exception exception) { Uri = uri; Exception = exception; }
-        public Uri Uri { get; private set; }
-        public Exception Exception { get; private set; }
-        public bool Handled { get; set; }
-    }
-
-    public delegate void NavigationFailedEventHandler(object sender, NavigationFailedEventArgs e);
-
-    public enum SupportedPageOrientation { Portrait = 1, Landscape = 2, PortraitOrLandscape = 3 }
-
-    public enum PageOrientation { None = 0, Portrait = 1, Landscape = 2 }
-
     public class PhoneApplicationPage : UserControl
     {
         private NavigationService navigationService;
@@ -241,8 +212,6 @@ namespace Microsoft.Phone.Controls
         public NavigationService NavigationService { get { return navigationService; } }
         public NavigationContext NavigationContext { get; private set; } = new NavigationContext(new Dictionary<string, string>());
         public IApplicationBar ApplicationBar { get; set; }
-        public SupportedPageOrientation SupportedOrientations { get; set; }
-        public PageOrientation Orientation { get; set; }
 
         protected virtual void OnNavigatedTo(NavigationEventArgs e) { }
         protected virtual void OnNavigatedFrom(NavigationEventArgs e) { }
@@ -286,12 +255,9 @@ namespace Microsoft.Phone.Controls
     {
         public ItemRealizationEventArgs(ContentPresenter container) { Container = container; }
         public ContentPresenter Container { get; private set; }
-        public LongListSelectorItemKind ItemKind { get; set; }
     }
 
-    public enum LongListSelectorItemKind { Item, GroupHeader, GroupFooter, ListHeader, ListFooter }
-
-    public enum LongListSelectorLayoutMode { List, Grid }
+    public enum LongListSelectorItemKind { Item, GroupHeader }
 
     /// <summary>
     /// Realizes one container per item (and per group header when grouping is on) from the item
@@ -305,10 +271,8 @@ namespace Microsoft.Phone.Controls
 
         public DataTemplate ItemTemplate { get; set; }
         public DataTemplate GroupHeaderTemplate { get; set; }
-        public Style JumpListStyle { get; set; }
         public bool IsGroupingEnabled { get; set; }
         public bool HideEmptyGroups { get; set; }
-        public LongListSelectorLayoutMode LayoutMode { get; set; }
 
         public event SelectionChangedEventHandler SelectionChanged;
         public event EventHandler<ItemRealizationEventArgs> ItemRealized;
@@ -411,7 +375,7 @@ namespace Microsoft.Phone.Controls
             containers.Add(container);
             if (kind == LongListSelectorItemKind.Item)
             {
-                ItemRealized?.Invoke(this, new ItemRealizationEventArgs(container) { ItemKind = kind });
+                ItemRealized?.Invoke(this, new ItemRealizationEventArgs(container));
             }
         }
     }
@@ -527,13 +491,6 @@ namespace Microsoft.Phone.Controls
     }
 }
 
-namespace System.Windows
-{
-    public class Style
-    {
-    }
-}
-
 namespace Microsoft.Phone.Shell
 {
     public enum ApplicationBarMode { Default, Minimized }
@@ -550,13 +507,6 @@ namespace Microsoft.Phone.Shell
         IList MenuItems { get; }
     }
 
-    public interface IApplicationBarMenuItem
-    {
-        bool IsEnabled { get; set; }
-        string Text { get; set; }
-        event EventHandler Click;
-    }
-
     public class ApplicationBar : IApplicationBar
     {
         public bool IsVisible { get; set; } = true;
@@ -569,7 +519,7 @@ namespace Microsoft.Phone.Shell
         public IList MenuItems { get; } = new ArrayList();
     }
 
-    public class ApplicationBarMenuItem : IApplicationBarMenuItem
+    public class ApplicationBarMenuItem
     {
         public ApplicationBarMenuItem() { }
         public ApplicationBarMenuItem(string text) { Text = text; }
@@ -612,8 +562,6 @@ namespace Microsoft.Phone.Shell
 
         public static PhoneApplicationService Current { get; private set; }
 
-        public IDictionary<string, object> State { get; } = new Dictionary<string, object>();
-
         public event EventHandler<LaunchingEventArgs> Launching;
         public event EventHandler<ActivatedEventArgs> Activated;
         public event EventHandler<DeactivatedEventArgs> Deactivated;
@@ -632,15 +580,13 @@ namespace Microsoft.Phone.Shell
 
         public static void SetBackgroundColor(DependencyObject element, Color color) { background[element] = color; }
         public static void SetForegroundColor(DependencyObject element, Color color) { foreground[element] = color; }
-        public static Color GetBackgroundColor(DependencyObject element) { Color c; background.TryGetValue(element, out c); return c; }
-        public static Color GetForegroundColor(DependencyObject element) { Color c; foreground.TryGetValue(element, out c); return c; }
     }
 
+    /// <summary>
+    /// The system tray's progress indicator; the page only creates one.
+    /// </summary>
     public class ProgressIndicator
     {
-        public bool IsIndeterminate { get; set; }
-        public bool IsVisible { get; set; }
-        public string Text { get; set; }
     }
 }
 
@@ -652,7 +598,6 @@ namespace Microsoft.Phone.Tasks
     {
         public TaskEventArgs(TaskResult result) { TaskResult = result; }
         public TaskResult TaskResult { get; private set; }
-        public Exception Error { get; set; }
     }
 
     public class WebBrowserTask
@@ -672,7 +617,6 @@ namespace Microsoft.Phone.Tasks
     {
         public Uri Source { get; set; }
         public string DisplayName { get; set; }
-        public bool IsShareable { get; set; }
 
         public event EventHandler<TaskEventArgs> Completed;
 
@@ -699,7 +643,6 @@ namespace Microsoft.Phone.Info
     {
         public static long ApplicationCurrentMemoryUsage { get { return GC.GetTotalMemory(false); } }
         public static long ApplicationPeakMemoryUsage { get { return Environment.WorkingSet; } }
-        public static long ApplicationMemoryUsageLimit { get { return 300L * 1024 * 1024; } }
     }
 }
 
@@ -735,8 +678,6 @@ namespace Microsoft.Phone.Globalization
         }
 
         public IList<string> GroupDisplayNames { get { return groups; } }
-
-        public CultureInfo CultureInfo { get { return culture; } }
 
         public bool SupportsPhonetics { get { return false; } }
 

@@ -38,13 +38,6 @@ namespace System.IO.IsolatedStorage
         public bool Contains(string key) { return values.ContainsKey(key); }
         public void Add(string key, object value) { values.Add(key, value); }
         public bool Remove(string key) { return values.Remove(key); }
-        public bool TryGetValue<T>(string key, out T value)
-        {
-            object stored;
-            bool found = values.TryGetValue(key, out stored) && stored is T;
-            value = found ? (T)stored : default(T);
-            return found;
-        }
 
         public object this[string key]
         {

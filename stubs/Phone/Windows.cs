@@ -97,7 +97,6 @@ namespace System.Windows
 
     public class DependencyObject
     {
-        public Dispatcher Dispatcher { get { return Deployment.Current.Dispatcher; } }
     }
 
     public class UIElement : DependencyObject
@@ -132,7 +131,6 @@ namespace System.Windows
         public Thickness Margin { get; set; }
         public FlowDirection FlowDirection { get; set; }
         public System.Windows.Markup.XmlLanguage Language { get; set; }
-        public object Tag { get; set; }
         public FrameworkElement Parent { get; internal set; }
         public ResourceDictionary Resources { get; set; } = new ResourceDictionary();
 
@@ -283,8 +281,6 @@ namespace System.Windows
         public UIElement RootVisual { get; set; }
         public SilverlightHost Host { get; } = new SilverlightHost();
 
-        public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
-
         public static void LoadComponent(object component, Uri resourceLocator)
         {
             XamlLoader.Load(component, resourceLocator);
@@ -303,24 +299,10 @@ namespace System.Windows
             return new StreamResourceInfo(new MemoryStream(File.ReadAllBytes(path)), null);
         }
 
-        internal bool RaiseUnhandledException(Exception e)
-        {
-            var args = new ApplicationUnhandledExceptionEventArgs(e);
-            UnhandledException?.Invoke(this, args);
-            return args.Handled;
-        }
-
         /// <summary>
         /// The application lifetime objects declared in App.xaml.
         /// </summary>
         public System.Collections.IList ApplicationLifetimeObjects { get; } = new List<object>();
-    }
-
-    public class ApplicationUnhandledExceptionEventArgs : EventArgs
-    {
-        public ApplicationUnhandledExceptionEventArgs(Exception e) { ExceptionObject = e; }
-        public Exception ExceptionObject { get; private set; }
-        public bool Handled { get; set; }
     }
 
     public class Deployment
@@ -375,8 +357,6 @@ namespace System.Windows.Threading
                 queue.Enqueue(a);
             }
         }
-
-        public bool CheckAccess() { return true; }
 
         internal void Arrive(Action a)
         {

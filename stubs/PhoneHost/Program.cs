@@ -46,7 +46,6 @@ namespace PhoneHost
                         e = e.InnerException;
                     }
                     Console.WriteLine("[phone] " + e.GetType().Name + ": " + e.Message);
-                    Console.Error.WriteLine(e.StackTrace);
                 }
                 if (phone.IsRunning)
                 {

@@ -63,8 +63,8 @@ namespace RingToneMaker.Tests
             Do("wait");
             ResourceDictionary resources = Application.Current.Resources;
             Assert.Equal(1.0, resources["PhoneDarkThemeOpacity"]);
-            Assert.Equal(Colors.Black, ((SolidColorBrush)resources["PhoneBackgroundBrush"]).Color);
-            Assert.Equal(Colors.Black, ((SolidColorBrush)Phone.Frame.Background).Color);
+            Assert.Equal(Color.FromArgb(0xff, 0, 0, 0), ((SolidColorBrush)resources["PhoneBackgroundBrush"]).Color);
+            Assert.Equal(Color.FromArgb(0xff, 0, 0, 0), ((SolidColorBrush)Phone.Frame.Background).Color);
         }
     }
 }
