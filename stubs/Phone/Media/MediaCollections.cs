@@ -7,11 +7,11 @@ using System.Collections.Generic;
 
 namespace Microsoft.Xna.Framework.Media
 {
-    public sealed class SongCollection : IEnumerable<Song>
+    public abstract class MediaCollection<T> : IEnumerable<T>
     {
-        private readonly List<Song> items;
+        private readonly List<T> items;
 
-        internal SongCollection(List<Song> items)
+        internal MediaCollection(List<T> items)
         {
             this.items = items;
         }
@@ -21,12 +21,12 @@ namespace Microsoft.Xna.Framework.Media
             get { return items.Count; }
         }
 
-        public Song this[int index]
+        public T this[int index]
         {
             get { return items[index]; }
         }
 
-        public IEnumerator<Song> GetEnumerator()
+        public IEnumerator<T> GetEnumerator()
         {
             return items.GetEnumerator();
         }
@@ -37,123 +37,28 @@ namespace Microsoft.Xna.Framework.Media
         }
     }
 
-    public sealed class AlbumCollection : IEnumerable<Album>
+    public sealed class SongCollection : MediaCollection<Song>
     {
-        private readonly List<Album> items;
-
-        internal AlbumCollection(List<Album> items)
-        {
-            this.items = items;
-        }
-
-        public int Count
-        {
-            get { return items.Count; }
-        }
-
-        public Album this[int index]
-        {
-            get { return items[index]; }
-        }
-
-        public IEnumerator<Album> GetEnumerator()
-        {
-            return items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
+        internal SongCollection(List<Song> items) : base(items) { }
     }
 
-    public sealed class ArtistCollection : IEnumerable<Artist>
+    public sealed class AlbumCollection : MediaCollection<Album>
     {
-        private readonly List<Artist> items;
-
-        internal ArtistCollection(List<Artist> items)
-        {
-            this.items = items;
-        }
-
-        public int Count
-        {
-            get { return items.Count; }
-        }
-
-        public Artist this[int index]
-        {
-            get { return items[index]; }
-        }
-
-        public IEnumerator<Artist> GetEnumerator()
-        {
-            return items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
+        internal AlbumCollection(List<Album> items) : base(items) { }
     }
 
-    public sealed class GenreCollection : IEnumerable<Genre>
+    public sealed class ArtistCollection : MediaCollection<Artist>
     {
-        private readonly List<Genre> items;
-
-        internal GenreCollection(List<Genre> items)
-        {
-            this.items = items;
-        }
-
-        public int Count
-        {
-            get { return items.Count; }
-        }
-
-        public Genre this[int index]
-        {
-            get { return items[index]; }
-        }
-
-        public IEnumerator<Genre> GetEnumerator()
-        {
-            return items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
+        internal ArtistCollection(List<Artist> items) : base(items) { }
     }
 
-    public sealed class PlaylistCollection : IEnumerable<Playlist>
+    public sealed class GenreCollection : MediaCollection<Genre>
     {
-        private readonly List<Playlist> items;
+        internal GenreCollection(List<Genre> items) : base(items) { }
+    }
 
-        internal PlaylistCollection(List<Playlist> items)
-        {
-            this.items = items;
-        }
-
-        public int Count
-        {
-            get { return items.Count; }
-        }
-
-        public Playlist this[int index]
-        {
-            get { return items[index]; }
-        }
-
-        public IEnumerator<Playlist> GetEnumerator()
-        {
-            return items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
+    public sealed class PlaylistCollection : MediaCollection<Playlist>
+    {
+        internal PlaylistCollection(List<Playlist> items) : base(items) { }
     }
 }
