@@ -343,8 +343,8 @@ namespace RingToneMaker.ViewModels
             // follow the user's language.
             Song = AlphaKeyGroup<ListItemMetaData>.CreateGroups(songCollection.PivotItemSongs,
                     System.Threading.Thread.CurrentThread.CurrentCulture, (ListItemMetaData s) => { return s.ItemTitle; }, true);
-            // When isAppStarting is false only the song list is rebuilt; genres, artists, playlists and
-            // albums keep their previous contents.
+            // When isAppStarting is false only the song list is rebuilt; genres, artists,
+            // playlists and albums keep their previous contents.
             if (isAppStarting)
             {
                 Genres = AlphaKeyGroup<ListItemMetaData>.CreateGroups(songCollection.PivotItemGenres,
