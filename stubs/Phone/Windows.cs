@@ -112,7 +112,6 @@ namespace System.Windows
 
         internal void RaiseTap() { Tap?.Invoke(this, new Input.GestureEventArgs()); }
         internal void RaiseKeyUp(Input.KeyEventArgs e) { KeyUp?.Invoke(this, e); }
-        internal void RaiseManipulationStarted() { ManipulationStarted?.Invoke(this, new Input.ManipulationStartedEventArgs()); }
     }
 
     /// <summary>
