@@ -98,16 +98,16 @@ namespace RingToneMaker.Models
                 }
 
                 // This pass has to come after the rewrite above, so MusicIndex holds the position
-                // (0, 1, ...) and not the raw library index. The songs[...] lookup uses that
-                // position as well.
+                // (0, 1, ...) and not the raw library index. The songs[...] lookup maps that
+                // position back to the library index through WPRandom.array.
                 if (allmp3IndexList != null && allmp3IndexList[0] != -1)
                 {
                     for (int i = 0; allmp3IndexList[i] != -1; i++)
                     {
                         ListItemMetaData listItemMetaData = new ListItemMetaData();
                         listItemMetaData.MusicIndex = allmp3IndexList[i];
-                        listItemMetaData.ItemTitle = songs[allmp3IndexList[i]].Name;
-                        listItemMetaData.ItemSubTitle = songs[allmp3IndexList[i]].Artist.Name;
+                        listItemMetaData.ItemTitle = songs[WPRandom.array[i]].Name;
+                        listItemMetaData.ItemSubTitle = songs[WPRandom.array[i]].Artist.Name;
                         listItemMetaData.ItemIndex = i;
                         _songs.Add(listItemMetaData);
                     }
@@ -211,8 +211,8 @@ namespace RingToneMaker.Models
 
                 BackgroundWorker worker = new BackgroundWorker();
                 worker.DoWork += (s, ea) => LoadDB();
-                // IsDBLoaded is set and DBLoaded raised only on success. After a cancel or an
-                // error, both are only logged, so listeners never hear of it.
+                // IsDBLoaded is set and DBLoaded raised on success and after an error, which is
+                // logged and leaves whatever lists were built. A cancel is only logged.
                 worker.RunWorkerCompleted += (s, e) =>
                 {
                     if (e.Cancelled)
@@ -223,7 +223,6 @@ namespace RingToneMaker.Models
                     else if(e.Error!=null)
                     {
                         RingtoneMakerLogger.Log("!!LoadDB error!!");
-                        return;
                     }
                         {
                             IsDBLoaded = true;

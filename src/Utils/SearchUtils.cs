@@ -44,10 +44,10 @@ namespace RingToneMaker.Utils
             {
                 textIndex = compare.IndexOf(vCardText, word, CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace | CompareOptions.IgnoreKanaType | CompareOptions.IgnoreWidth);
 
-                // If the first match starts on a character that is already highlighted, the start
-                // moves one place right without a new search.
-                if (textIndex > -1 && highlightArray[textIndex])
-                    textIndex++;
+                // While the match starts on a character that is already highlighted, the search
+                // runs again from one place further right.
+                while (textIndex > -1 && highlightArray[textIndex])
+                    textIndex = compare.IndexOf(vCardText, word, textIndex + 1, CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace | CompareOptions.IgnoreKanaType | CompareOptions.IgnoreWidth);
 
                 if (textIndex > 0)
                 {

@@ -320,9 +320,10 @@ namespace RingToneMaker.ViewModels
         /// <returns></returns>
         public Song SelectedSong(int theSongIndex)
         {
-            // The index refers to the current library's song list, so CurrentLib must be set and
-            // the index in range, or this throws.
-            return songCollection.CurrentLib.Songs[theSongIndex];
+            // The index is a position in the song list, mapped to the current library's song
+            // list through WPRandom.array, so CurrentLib must be set and the index in range, or
+            // this throws.
+            return songCollection.CurrentLib.Songs[WPRandom.array[theSongIndex]];
         }
 
         public void CleanList()
@@ -399,6 +400,7 @@ namespace RingToneMaker.ViewModels
             }
             catch (Exception)
             {
+                throw;
             }
 
         }

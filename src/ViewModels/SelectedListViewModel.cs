@@ -132,7 +132,7 @@ namespace RingToneMaker.ViewModels
             set
             {
                 _listData2 = value;
-                NotifyPropertyChanged("ListData");
+                NotifyPropertyChanged("ListData2");
             }
         }
 
@@ -145,7 +145,7 @@ namespace RingToneMaker.ViewModels
             set
             {
                 _artist_albums = value;
-                NotifyPropertyChanged("Artist_albums");
+                NotifyPropertyChanged("Artist_Albums");
             }
         }
 
@@ -475,15 +475,18 @@ namespace RingToneMaker.ViewModels
                         SongCollection songs_in_album = theAlbum.Songs;
                         int songs_in_CountInCat = songs_in_album.Count;
                         
+                        AlbumName = theAlbum.Name;
+                        AlbumArtistName = theArtist.Name;
                         // A missing or unreadable album art stream is ignored. The page then shows
-                        // no art, and AlbumName and AlbumArtistName keep their earlier values.
+                        // no art, under this album's name and artist.
                         try 
                         {
                             BitmapImage image = new BitmapImage();                            
-                            image.SetSource(songCollection.GetTheAlbumArt(theAlbum));
+                            using (System.IO.Stream art = songCollection.GetTheAlbumArt(theAlbum))
+                            {
+                                image.SetSource(art);
+                            }
                             ReservedObject = image;
-                            AlbumName = theAlbum.Name;
-                            AlbumArtistName = theArtist.Name;
                         }
                         catch(System.Exception)
                         {
@@ -532,7 +535,10 @@ namespace RingToneMaker.ViewModels
                         {
                             BitmapImage image = new BitmapImage();
                             int selectedItemIndex = songCollection.SelectedItem.ItemIndex;
-                            image.SetSource(songCollection.GetTheAlbumArt(songCollection.CurrentLib.Albums[selectedItemIndex]));
+                            using (System.IO.Stream art = songCollection.GetTheAlbumArt(songCollection.CurrentLib.Albums[selectedItemIndex]))
+                            {
+                                image.SetSource(art);
+                            }
                             ReservedObject = image;
                         }
                         catch(System.Exception)
@@ -562,12 +568,8 @@ namespace RingToneMaker.ViewModels
                 // Groups are keyed by song title using the current culture, so the jump list order
                 // follows the phone's language.
                 this.Item_Songs = AlphaKeyGroup<ListItemMetaData>.CreateGroups(ListData, System.Threading.Thread.CurrentThread.CurrentCulture, (ListItemMetaData l) => { return l.ItemTitle; }, true);
-                if (ListData.Count == 0)
-                {
-                    // NoSupportedSongs is only ever set to true here, never back to false, so a
-                    // reused view model keeps it once it has been set.
-                    NoSupportedSongs = true;
-                }
+                // Set on every call, so a reused view model drops the flag for a list with songs.
+                NoSupportedSongs = (ListData.Count == 0);
                 RingtoneMakerLogger.LogWhen(RingtoneMakerLogger.LogTiming.Exit);
             }
             catch(System.Exception)
@@ -708,7 +710,6 @@ namespace RingToneMaker.ViewModels
                     
                 case PivotItemtype.EnumItemArtist:
                     Top_catKey = TMusicGeneralKeyType.EnumMusicGeneral_Artist;
-                    itemIndex = songCollection.TheArtist.selectedArtistIndex;
                     // The songs sub type looks songs up across the whole artist. Any other sub
                     // type looks them up inside the selected album of that artist.
                     Sub_catKey = (songCollection.ArtistSubType == ArtistPivotItemtype.EnumitemArtistSongs) ? TMusicSpecificKeyType.EnumMusicSpecificKey_SongsByArtist : TMusicSpecificKeyType.EnumMusicSpecificKey_AlbumsByArtist;
@@ -720,6 +721,7 @@ namespace RingToneMaker.ViewModels
                     {
                         theItemIndex = songCollection.TheArtist.selectedArtist_Album_index;
                     }
+                    itemIndex = songCollection.TheArtist.selectedArtistIndex;
 
                     break;
             }

@@ -211,7 +211,7 @@ namespace RingToneMaker.ViewModels
         {
             IsFileCorrupted = fileSize == 0 ? true : false;
             IsFilePathEmpty = (SelectedSongPath != null) ? false : true;
-            Int32 selectedPathLen = selectedSongPath.Length;
+            Int32 selectedPathLen = (selectedSongPath != null) ? selectedSongPath.Length : 0;
             IsFilePahTooLong = false;
 
             try
@@ -219,12 +219,14 @@ namespace RingToneMaker.ViewModels
                 var selectedAudioFileExt =
                     System.IO.Path.GetExtension(SelectedSongPath).ToLower();
                 // IsFormatSupported is true only when the lowercased extension is a key, so ".MP3"
-                // is treated the same as ".mp3".
-                IsFormatSupported = AudioDictionary.ContainsKey(selectedAudioFileExt);
+                // is treated the same as ".mp3", and the key is not the error type of a file with
+                // no extension.
+                IsFormatSupported = AudioDictionary.ContainsKey(selectedAudioFileExt) &&
+                    SelectedAudioFormat(selectedAudioFileExt) != TSupportedAudioFormatType.ESupportedTypeError;
 
                 // Example: a 40,000,000-byte .wma exceeds 30,000,000 and is flagged oversize,
                 // while the same size as .mp3 stays under 100,000,000. Formats that fall to
-                // default leave IsFileOversize at its previous value.
+                // default get no size check and are never oversize.
                 switch (SelectedAudioFormat(selectedAudioFileExt))
                 {
                     case TSupportedAudioFormatType.ESupportedTypeMP3:
@@ -242,6 +244,7 @@ namespace RingToneMaker.ViewModels
                         break;
                     default:
                         {
+                            IsFileOversize = false;
                             break;
                         }
                 }
@@ -260,7 +263,8 @@ namespace RingToneMaker.ViewModels
 
         /// <summary>
         /// Maps an extension to its format type. A null extension, or an exception such as a null
-        /// dictionary, gives ESupportedTypeError.
+        /// dictionary, gives ESupportedTypeError; an extension that is not a key gives
+        /// ESupportedTypeNone.
         /// </summary>
         private TSupportedAudioFormatType SelectedAudioFormat(string fileExt)
         {
@@ -272,7 +276,10 @@ namespace RingToneMaker.ViewModels
             TSupportedAudioFormatType found1 = TSupportedAudioFormatType.ESupportedTypeNone;
             try
             {
-                AudioDictionary.TryGetValue(fileExt, out found1);
+                if (!AudioDictionary.TryGetValue(fileExt, out found1))
+                {
+                    found1 = TSupportedAudioFormatType.ESupportedTypeNone;
+                }
             }
             catch (Exception crxcptn)
             {

@@ -10,6 +10,7 @@
 using Microsoft.Phone.Controls;
 using System;
 using System.ComponentModel;
+using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -131,7 +132,7 @@ namespace RingToneMaker.Views
             ViewModel.TheSongIndex = lls.MusicIndex;
             ViewModel.IsDrmProtected = ViewModel.songCollection.SelectedSong.IsProtected;
             ViewModel.songCollection.TheArtist.selectedArtist_song_index = lls.MusicIndex;
-            // If fetching the song's details throws, the method returns without an error note and
+            // If fetching the song's details throws, the method shows an error note and returns
             // without navigating.
             try
             {
@@ -140,6 +141,7 @@ namespace RingToneMaker.Views
             }
             catch (Exception)
             {
+                ErrorNotes.DisplayErrorNote(ErrorNotes.ErrorCases.errorOperationFailed);
                 return;
             }
 
@@ -227,7 +229,10 @@ namespace RingToneMaker.Views
                         Album albumEntity = collection[lls.ItemIndex];
 
                         BitmapImage bitmap = new BitmapImage();
-                        bitmap.SetSource(ViewModel.songCollection.GetTheAlbumArt(albumEntity));
+                        using (Stream art = ViewModel.songCollection.GetTheAlbumArt(albumEntity))
+                        {
+                            bitmap.SetSource(art);
+                        }
                         
                         lls.ExtraObject = bitmap;
                         // Setting DataContext to null and back forces the bindings to read the

@@ -122,9 +122,8 @@ namespace RingToneMaker.Views
                 // first, and GoBack then runs when it completes.
                 e.Cancel = true;
                 
-                // This flag stops repeated back presses from stacking animations. It is never
-                // reset on this instance, so later presses fall through to the default back
-                // behaviour.
+                // This flag stops repeated back presses from stacking animations; the presses
+                // that come after it are cancelled, so only the pending GoBack pops a page.
                 isAlreadyGoingBack = true;
                 this.animation = CreateAnimation(this.PageTransition, AnimationType.BackwardOut);
                 this.animation.Completed += (s, a) =>
@@ -142,6 +141,10 @@ namespace RingToneMaker.Views
                     }
                 };
                 this.animation.Begin();
+            }
+            else if (isAlreadyGoingBack)
+            {
+                e.Cancel = true;
             }
             base.OnBackKeyPress(e);
         }

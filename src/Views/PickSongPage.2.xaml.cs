@@ -77,14 +77,14 @@ namespace RingToneMaker.Views
 
 
         /// <summary>
-        /// Fills each song's subtitle with its artist name, looked up by MusicIndex in the current
-        /// library, then reloads the data.
+        /// Fills each song's subtitle with its artist name, looked up by MusicIndex through
+        /// WPRandom.array in the current library, then reloads the data.
         /// </summary>
         private void LoadingSongArtistNames()
         {
             foreach (var item in ViewModel.songCollection.PivotItemSongs)
             {
-                item.ItemSubTitle = ViewModel.songCollection.CurrentLib.Songs[item.MusicIndex].Artist.Name;
+                item.ItemSubTitle = ViewModel.songCollection.CurrentLib.Songs[WPRandom.array[item.MusicIndex]].Artist.Name;
             }
             ViewModel.LoadData(isAppStarting:false);
             
@@ -293,8 +293,8 @@ namespace RingToneMaker.Views
             RingtoneMakerLogger.LogWhen(RingtoneMakerLogger.LogTiming.Enter);
             try
             {
-                // Data is loaded only on the first Loaded. If loading throws, the method returns
-                // early and the progress bar stays visible.
+                // Data is loaded only on the first Loaded. If loading throws, the progress bar is
+                // hidden, an error note is shown and the method returns early.
                 if (!ViewModel.IsDataLoaded)
                 {
                     ViewModel.LoadData();
@@ -302,6 +302,8 @@ namespace RingToneMaker.Views
             }
             catch (Exception)
             {
+                hideProgressBar();
+                ErrorNotes.DisplayErrorNote(ErrorNotes.ErrorCases.errorOperationFailed);
                 return;
             }
 
@@ -345,6 +347,7 @@ namespace RingToneMaker.Views
             }
             catch (Exception)
             {
+                ErrorNotes.DisplayErrorNote(ErrorNotes.ErrorCases.errorOperationFailed);
                 return;
             }
 

@@ -95,8 +95,9 @@ namespace RingToneMaker.Views
                 catch (Exception)
                 {
                     
-                    // A failed fetch returns without an error note, without the exit log and
+                    // A failed fetch shows an error note and returns without the exit log and
                     // without navigating.
+                    ErrorNotes.DisplayErrorNote(ErrorNotes.ErrorCases.errorOperationFailed);
                     return;
                 }
 

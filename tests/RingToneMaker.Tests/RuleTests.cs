@@ -44,6 +44,14 @@ namespace RingToneMaker.Tests
             Assert.Equal(match, SearchUtils.CatchTheQuery(target, query));
         }
 
+        [Fact]
+        public void RepeatedSearchWordMarksOnlyTheTextItMatches()
+        {
+            int marked, words, index = 0;
+            Assert.Equal(new[] { true, true }, SearchUtils.highlightedLetters("Lo", "lo lo", out marked, out words, ref index));
+            Assert.Equal(2, marked);
+        }
+
         private class CheckedSong : ViewModelBase
         {
             public CheckedSong(string path, int size)
@@ -65,10 +73,11 @@ namespace RingToneMaker.Tests
         }
 
         [Fact]
-        public void UnknownFormatAndEmptyFileAreFlagged()
+        public void UnknownFormatEmptyFileAndNoPathAreFlagged()
         {
             Assert.False(new CheckedSong("a.ogg", 10).IsFormatSupported);
             Assert.True(new CheckedSong("a.mp3", 0).IsFileCorrupted);
+            Assert.True(new CheckedSong(null, 10).IsFilePathEmpty);
         }
 
         [Fact]
