@@ -546,7 +546,10 @@ namespace RingToneMaker.Views
                     // ItemIndex is used as the position in CurrentLib.Albums for album rows.
                     Album album = ViewModel.songCollection.CurrentLib.Albums[itemData.ItemIndex];
                     BitmapImage b = new BitmapImage();
-                    b.SetSource(ViewModel.songCollection.GetTheAlbumArt(album));
+                    using (System.IO.Stream art = ViewModel.songCollection.GetTheAlbumArt(album))
+                    {
+                        b.SetSource(art);
+                    }
                     RingtoneMakerLogger.Log("BitmapImage.SetSource called");
                     RingtoneMakerLogger.LogCurrentMemoryUsage(RingtoneMakerLogger.LogTiming.Middle);
                     itemData.AlbumArt = b;
