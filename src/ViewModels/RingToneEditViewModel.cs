@@ -57,6 +57,9 @@ namespace RingToneMaker.ViewModels
         // To handle isolated storage stream for M4R
         private IsolatedStorageFileStream FileStreamM4r;
 
+        // Song copy stream the media element plays from
+        private IsolatedStorageFileStream _mediaStream;
+
         // ftyp for old ftyp box init data
         private byte[] _initDataBuffer;
 
@@ -2150,6 +2153,14 @@ namespace RingToneMaker.ViewModels
         {
             try
             {
+                // The media element reads the song copy while it plays, so its stream is closed
+                // here, before the copy is deleted.
+                if (_mediaStream != null)
+                {
+                    _mediaStream.Close();
+                    _mediaStream = null;
+                }
+
                 using (IsolatedStorageFile appStorage = IsolatedStorageFile.GetUserStoreForApplication())
                 {
                     if (appStorage.FileExists(FileFullName))
@@ -2296,9 +2307,9 @@ namespace RingToneMaker.ViewModels
         
         public bool SetMediaSource(MediaElement audioClip, string path)
         {
-            // The song is copied into app storage and attached only the first time. Later calls
-            // with a source already set return true without copying.
-            if (audioClip.Source == null)
+            // The song is copied into app storage and attached only the first time, or again once
+            // CleanUserStore has closed its stream. Later calls return true without copying.
+            if (audioClip.Source == null || _mediaStream == null)
             {
                 try
                 {
@@ -2309,10 +2320,11 @@ namespace RingToneMaker.ViewModels
 
                     using (IsolatedStorageFile appStorage = IsolatedStorageFile.GetUserStoreForApplication())
                     {
-                        using (IsolatedStorageFileStream tempStream = new IsolatedStorageFileStream(FileFullName, FileMode.Open, appStorage))
-                        {
-                           audioClip.SetSource(tempStream);
-                        }
+                        // The media element reads the stream while it plays, so it stays open
+                        // until CleanUserStore closes it. It is shared for reading, so that the
+                        // copy for editing and the AAC cut can read the song copy meanwhile.
+                        _mediaStream = new IsolatedStorageFileStream(FileFullName, FileMode.Open, FileAccess.Read, FileShare.Read, appStorage);
+                        audioClip.SetSource(_mediaStream);
                     }
 
 
@@ -2891,7 +2903,7 @@ namespace RingToneMaker.ViewModels
 
             using (IsolatedStorageFile appStorage = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                IsolatedStorageFileStream inputStream = new IsolatedStorageFileStream(inputFilename, FileMode.Open, appStorage);
+                IsolatedStorageFileStream inputStream = new IsolatedStorageFileStream(inputFilename, FileMode.Open, FileAccess.Read, FileShare.Read, appStorage);
 
                 inputStream.Seek(StartBytePos, SeekOrigin.Begin);
                 IsolatedStorageFileStream outputStream = new IsolatedStorageFileStream(outputFilename, FileMode.Create, appStorage);
@@ -2921,7 +2933,7 @@ namespace RingToneMaker.ViewModels
 
             using (IsolatedStorageFile appStorage = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                using (IsolatedStorageFileStream inputStream = new IsolatedStorageFileStream(inputFilename, FileMode.Open, appStorage))
+                using (IsolatedStorageFileStream inputStream = new IsolatedStorageFileStream(inputFilename, FileMode.Open, FileAccess.Read, FileShare.Read, appStorage))
                 {
                     using (BinaryReader input = new BinaryReader(inputStream))
                     {

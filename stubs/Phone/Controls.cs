@@ -231,30 +231,31 @@ namespace System.Windows.Controls
     /// </summary>
     public class MediaElement : FrameworkElement
     {
-        private byte[] source;
+        private Stream source;
 
         public Uri Source { get; set; }
         public TimeSpan Position { get; set; }
         public MediaElementState CurrentState { get; private set; }
 
         /// <summary>
-        /// Reads the whole stream, since the caller may close it right after.
+        /// Keeps the stream: the platform reads it while it plays, so the caller keeps it open.
         /// </summary>
         public void SetSource(Stream stream)
         {
-            var copy = new MemoryStream();
-            stream.CopyTo(copy);
-            source = copy.ToArray();
+            source = stream;
             Source = new Uri("stream://media", UriKind.Absolute);
             Position = TimeSpan.Zero;
             CurrentState = MediaElementState.Stopped;
         }
 
+        /// <summary>
+        /// A closed stream cannot be read, so the media fails and closes.
+        /// </summary>
         public void Play()
         {
             if (source != null)
             {
-                CurrentState = MediaElementState.Playing;
+                CurrentState = source.CanRead ? MediaElementState.Playing : MediaElementState.Closed;
             }
         }
 

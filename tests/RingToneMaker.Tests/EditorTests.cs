@@ -86,6 +86,14 @@ namespace RingToneMaker.Tests
         }
 
         [Fact]
+        public void PreviewPlaysTheNextSongToo()
+        {
+            OpenEditor("Morning Tide");
+            Do("back", "pick songListSelector Windward Steps");
+            Assert.Contains("[media audioClip] Playing", Do("button play"));
+        }
+
+        [Fact]
         public void MakeAnotherLeadsToThePickerAgain()
         {
             SaveWindow("Morning Tide", "Morning Tide.mp3");
