@@ -99,6 +99,9 @@ namespace RingToneMaker.ViewModels
         // audio timescale
         private int _timescaleAudio;
 
+        // movie timescale
+        private UInt32 _timescaleMovie;
+
         // total audio samples
         private int _totalAudioSamples;
 
@@ -645,8 +648,9 @@ namespace RingToneMaker.ViewModels
 
                 // mvhd
                 locateBox(ref BoxOffset, "mvhd");
-                // mvhd duration lies 20 bytes past the type field (type, version/flags, creation
-                // and modification times, timescale). This is the version 0 layout.
+                // mvhd timescale and duration lie 16 and 20 bytes past the type field (type,
+                // version/flags, creation and modification times). This is the version 0 layout.
+                _timescaleMovie = GetUInt32(_dataBuffer, BoxOffset + 16);
                 _orgDuration = GetUInt32(_dataBuffer, BoxOffset + 20);
 
                 // mdhd
@@ -1333,15 +1337,15 @@ namespace RingToneMaker.ViewModels
 
                         if (RingtoneExt == ".m4r")
                         {
-                            // _newDuration is rescaled from 48000 to 90000 units, multiplying
-                            // first so no fraction of a second is lost. For example, 479,232 ×
-                            // 90000 / 48000 = 898,560.
-                            _newDurationM4r = (UInt64)_newDuration * 90000 / 48000;
+                            // _newDuration is rescaled from the audio to the movie timescale,
+                            // multiplying first so no fraction of a second is lost. For example,
+                            // 479,232 × 90000 / 48000 = 898,560.
+                            _newDurationM4r = (UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio;
                             InsertUInt32(_dataBuffer, (UInt32)_newDurationM4r, ref temp);
                         }
                         else
                         {
-                            InsertUInt32(_dataBuffer, _newDuration, ref temp);
+                            InsertUInt32(_dataBuffer, (UInt32)((UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio), ref temp);
                         }
                     }
 
@@ -1364,12 +1368,12 @@ namespace RingToneMaker.ViewModels
 
                         if (RingtoneExt == ".m4r")
                         {
-                            _newDurationM4r = (UInt64)_newDuration * 90000 / 48000;
+                            _newDurationM4r = (UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio;
                             InsertUInt32(_dataBuffer, (UInt32)_newDurationM4r, ref temp);
                         }
                         else
                         {
-                            InsertUInt32(_dataBuffer, _newDuration, ref temp);
+                            InsertUInt32(_dataBuffer, (UInt32)((UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio), ref temp);
                         }
                     }
 

@@ -11,18 +11,33 @@ namespace RingToneMaker.Tests
     /// </summary>
     public class EditorTests : PhoneTest
     {
-        private string OpenEditor(string title)
+        private string OpenEditor(string title, string library = null)
         {
-            Start();
+            Start(library: library);
             return Do("wait", "tap pickSong", "pick songListSelector " + title);
         }
 
-        private byte[] SaveWindow(string title, string file)
+        private byte[] SaveWindow(string title, string file, string library = null)
         {
-            OpenEditor(title);
+            OpenEditor(title, library);
             string screen = Do("set startSlider 5", "set endSlider 15", "button save");
             Assert.Contains("make another ringtone", screen);
             return File.ReadAllBytes(Path.Combine(RingtoneFolder, file));
+        }
+
+        /// <summary>
+        /// Saves the window of "Variant", the one song of a library that holds the sample file
+        /// after change.
+        /// </summary>
+        private byte[] SaveVariant(string sample, int seconds, Func<byte[], byte[]> change)
+        {
+            string library = Path.Combine(RingtoneFolder, "library");
+            Directory.CreateDirectory(library);
+            byte[] song = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "PhoneLibrary/music", sample));
+            File.WriteAllBytes(Path.Combine(library, sample), change(song));
+            File.WriteAllText(Path.Combine(library, "library.xml"), "<library><song id=\"1\" file=\"" + sample +
+                "\" name=\"Variant\" artist=\"A\" album=\"B\" genre=\"C\" duration=\"" + seconds + "\" protected=\"false\"/></library>");
+            return SaveWindow("Variant", sample.EndsWith(".wma") ? "Variant.wma" : "Variant.m4r", library);
         }
 
         [Fact]
@@ -61,6 +76,37 @@ namespace RingToneMaker.Tests
         {
             byte[] ringtone = SaveWindow("Gentle Static", "Gentle Static.m4r");
             Assert.Equal(10.0, Mp4Seconds(ringtone), 0);
+        }
+
+        [Fact]
+        public void M4aWithAMillisecondMovieTimescaleKeepsItsSpan()
+        {
+            // amber.m4a with its movie timescale, and so the movie and track durations, in ms.
+            byte[] ringtone = SaveVariant("amber.m4a", 24, file =>
+            {
+                int mvhd = IndexOf(file, "mvhd"), tkhd = IndexOf(file, "tkhd");
+                Put32(file, mvhd + 16, 1000);
+                Put32(file, mvhd + 20, Get32(file, mvhd + 20) * 1000 / 22050);
+                Put32(file, tkhd + 24, Get32(file, tkhd + 24) * 1000 / 22050);
+                return file;
+            });
+            Assert.Equal(10.0, Mp4Seconds(ringtone), 0);
+            Assert.Equal(Get32(ringtone, IndexOf(ringtone, "mvhd") + 20), Get32(ringtone, IndexOf(ringtone, "tkhd") + 24));
+        }
+
+        [Fact]
+        public void M4rAt44100HzKeepsItsSpan()
+        {
+            // gentle.m4r with its audio timescale, and so its media duration, at 44100 Hz.
+            byte[] ringtone = SaveVariant("gentle.m4r", 23, file =>
+            {
+                int mdhd = IndexOf(file, "mdhd");
+                Put32(file, mdhd + 16, 44100);
+                Put32(file, mdhd + 20, Get32(file, mdhd + 20) * 44100 / 48000);
+                return file;
+            });
+            Assert.Equal(10.0, Mp4Seconds(ringtone), 0);
+            Assert.Equal(Get32(ringtone, IndexOf(ringtone, "mvhd") + 20), Get32(ringtone, IndexOf(ringtone, "tkhd") + 24));
         }
 
         [Fact]
@@ -115,9 +161,21 @@ namespace RingToneMaker.Tests
         private static double Mp4Seconds(byte[] file)
         {
             int i = IndexOf(file, "mvhd");
-            int scale = (file[i + 16] << 24) | (file[i + 17] << 16) | (file[i + 18] << 8) | file[i + 19];
-            int duration = (file[i + 20] << 24) | (file[i + 21] << 16) | (file[i + 22] << 8) | file[i + 23];
-            return (double)duration / scale;
+            return (double)Get32(file, i + 20) / Get32(file, i + 16);
+        }
+
+        // Big-endian 32-bit fields, as MP4 boxes hold them.
+        private static long Get32(byte[] file, int i)
+        {
+            return ((long)file[i] << 24) | (file[i + 1] << 16) | (file[i + 2] << 8) | file[i + 3];
+        }
+
+        private static void Put32(byte[] file, int i, long value)
+        {
+            for (int k = 0; k < 4; k++)
+            {
+                file[i + k] = (byte)(value >> (24 - 8 * k));
+            }
         }
 
         private static int IndexOf(byte[] file, string tag)

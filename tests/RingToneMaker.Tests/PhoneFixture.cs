@@ -33,9 +33,13 @@ namespace RingToneMaker.Tests
             PhoneStandIn.Device.RingtoneFolder = RingtoneFolder;
         }
 
-        protected string Start(bool light = false, bool noDriver = false)
+        protected string Start(bool light = false, bool noDriver = false, string library = null)
         {
             Phone = new ConsolePhone { Output = Output, LightTheme = light, NoDriver = noDriver };
+            if (library != null)
+            {
+                Phone.LibraryFolder = library;
+            }
             Phone.Start();
             return Phone.Screen();
         }
