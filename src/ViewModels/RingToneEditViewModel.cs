@@ -1543,10 +1543,9 @@ namespace RingToneMaker.ViewModels
 
                 if (RingtoneExt == ".m4r")
                 {
-                    // The 32-byte M4R buffer holds ftyp followed by the 8-byte mdat header. It
-                    // fits only when ftyp is 24 bytes, and otherwise the write throws and false is
-                    // returned.
-                    _newInitDataBuffer = new byte[32];
+                    // The M4R buffer holds ftyp followed by the 8-byte mdat header, so the audio
+                    // written after it starts where the first chunk offset points.
+                    _newInitDataBuffer = new byte[i + 8];
                 }
                 else
                 {

@@ -95,6 +95,27 @@ namespace RingToneMaker.Tests
         }
 
         [Fact]
+        public void M4rWithA32ByteFtypIsSavedWithItsAudioWhereTheChunkTablePoints()
+        {
+            // gentle.m4r with two more compatible brands, so its ftyp is 32 bytes, not 24.
+            byte[] ringtone = SaveVariant("gentle.m4r", 22, file =>
+            {
+                byte[] longer = file.Take(24).Concat(System.Text.Encoding.ASCII.GetBytes("isomiso2")).Concat(file.Skip(24)).ToArray();
+                longer[3] = 32;
+                int stco = IndexOf(longer, "stco");
+                for (int k = 0; k < Get32(longer, stco + 8); k++)
+                {
+                    Put32(longer, stco + 12 + 4 * k, Get32(longer, stco + 12 + 4 * k) + 8);
+                }
+                return longer;
+            });
+            int moov = IndexOf(ringtone, "moov") - 4;
+            Assert.Equal(IndexOf(ringtone, "mdat") + 4, Get32(ringtone, IndexOf(ringtone, "stco") + 12));
+            Assert.Equal(ringtone.Length, moov + Get32(ringtone, moov));
+            Assert.Equal(10.0, Mp4Seconds(ringtone), 0);
+        }
+
+        [Fact]
         public void M4rAt44100HzKeepsItsSpan()
         {
             // gentle.m4r with its audio timescale, and so its media duration, at 44100 Hz.
