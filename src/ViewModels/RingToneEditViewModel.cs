@@ -2558,11 +2558,6 @@ namespace RingToneMaker.ViewModels
                                 {
                                     try
                                     {
-                                        if (j == 84)
-                                        {
-                                            _MDATDataLen = 2259;
-                                        }
-
                                         // get framepresent time.
                                         br.ReadBytes(24);
                                         _dataBuffer = br.ReadBytes(2);

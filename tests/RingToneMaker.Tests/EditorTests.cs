@@ -64,6 +64,41 @@ namespace RingToneMaker.Tests
         }
 
         [Fact]
+        public void WmaOfMoreThan84PacketsIsSavedAsWholePackets()
+        {
+            // windward.wma grown from 68 to 100 packets of 1140 bytes by repeating its first 32.
+            byte[] ringtone = SaveVariant("windward.wma", 36, file =>
+            {
+                int header = BitConverter.ToInt32(file, 16);
+                byte[] longer = file.Concat(file.Skip(header + 50).Take(32 * 1140)).ToArray();
+                for (int k = 68; k < 100; k++)
+                {
+                    // Send time, media object number and presentation time of packet k.
+                    byte[] ms = BitConverter.GetBytes((int)(k * 8192000L / 22050));
+                    ms.CopyTo(longer, header + 50 + k * 1140 + 7);
+                    longer[header + 50 + k * 1140 + 14] = (byte)k;
+                    ms.CopyTo(longer, header + 50 + k * 1140 + 24);
+                }
+                // File properties (at 30): file size, packet count, play and send durations.
+                BitConverter.GetBytes((long)longer.Length).CopyTo(longer, 70);
+                BitConverter.GetBytes(100L).CopyTo(longer, 86);
+                BitConverter.GetBytes(BitConverter.ToInt64(file, 94) + 32 * 81920000000L / 22050).CopyTo(longer, 94);
+                BitConverter.GetBytes(BitConverter.ToInt64(file, 102) + 32 * 81920000000L / 22050).CopyTo(longer, 102);
+                // Data object: size and packet count.
+                BitConverter.GetBytes(50 + 100 * 1140L).CopyTo(longer, header + 16);
+                BitConverter.GetBytes(100L).CopyTo(longer, header + 40);
+                return longer;
+            });
+            int size = BitConverter.ToInt32(ringtone, 16), packets = BitConverter.ToInt32(ringtone, size + 40);
+            Assert.InRange(packets, 26, 29);
+            Assert.Equal(size + 50 + packets * 1140, ringtone.Length);
+            for (int p = size + 50; p < ringtone.Length; p += 1140)
+            {
+                Assert.Equal(0x82, ringtone[p]);
+            }
+        }
+
+        [Fact]
         public void M4aWindowIsSavedAsAnMp4RingtoneOfThatSpan()
         {
             byte[] ringtone = SaveWindow("Amber Circuit", "Amber Circuit.m4r");
