@@ -2568,7 +2568,7 @@ namespace RingToneMaker.ViewModels
                                     }
                                     catch (Exception)
                                     {
-                                        _MDATDataLen = 2259;
+                                        return false;
                                     }
                                 }
                             }
@@ -2647,7 +2647,7 @@ namespace RingToneMaker.ViewModels
                                     }
                                     catch (Exception)
                                     {
-                                        _MDATDataLen = 2259;
+                                        return false;
                                     }
                                 }
                             }
