@@ -2904,15 +2904,15 @@ namespace RingToneMaker.ViewModels
                 IsolatedStorageFileStream inputStream = new IsolatedStorageFileStream(inputFilename, FileMode.Open, FileAccess.Read, FileShare.Read, appStorage);
 
                 inputStream.Seek(StartBytePos, SeekOrigin.Begin);
-                IsolatedStorageFileStream outputStream = new IsolatedStorageFileStream(outputFilename, FileMode.Create, appStorage);
-
-                using (BinaryReader input = new BinaryReader(inputStream))
+                using (IsolatedStorageFileStream outputStream = new IsolatedStorageFileStream(outputFilename, FileMode.Create, appStorage))
                 {
-                    outputStream.Write(input.ReadBytes((int)EndBytePos), 0, (int)EndBytePos);
+                    using (BinaryReader input = new BinaryReader(inputStream))
+                    {
+                        outputStream.Write(input.ReadBytes((int)EndBytePos), 0, (int)EndBytePos);
+                    }
                 }
 
                 inputStream.Close();
-                outputStream.Close();
                 retVal = true;
             }
 
