@@ -832,9 +832,11 @@ namespace RingToneMaker.ViewModels
 
                 // stco atom
                 BoxOffset = audioMediaHeaderOffset;
-                // Either name is accepted, but entries are always read as 4-byte offsets at +12.
+                // Either name is accepted. Entries start at +12, as 4-byte offsets in stco and
+                // 8-byte offsets in co64.
                 locateBox(ref BoxOffset, "stco", "co64");
                 sttsoffsetsize = 0;
+                uint chunkOffsetSize = fourccMatch(BoxOffset, "co64") ? 8u : 4u;
 
                 uint tempOldSTBlAudioSize4 = GetUInt32(_dataBuffer, BoxOffset - 4);
                 _oldSTBLAudioSize += tempOldSTBlAudioSize4;
@@ -842,7 +844,7 @@ namespace RingToneMaker.ViewModels
                 // get offset table entry count
                 temp_entryCount = GetInt32(_dataBuffer, BoxOffset + 8);
 
-                if (!TableFits(BoxOffset + 12, temp_entryCount, 4))
+                if (!TableFits(BoxOffset + 12, temp_entryCount, (int)chunkOffsetSize))
                 {
                     return false;
                 }
@@ -853,8 +855,8 @@ namespace RingToneMaker.ViewModels
                 // create the offset table
                 for (int k = 0; k < temp_entryCount; k++)
                 {
-                    _audioChunkOffset[k] = GetUInt32(_dataBuffer, BoxOffset + 12 + sttsoffsetsize);
-                    sttsoffsetsize += 4;
+                    _audioChunkOffset[k] = chunkOffsetSize == 8 ? GetUInt64(_dataBuffer, BoxOffset + 12 + sttsoffsetsize) : GetUInt32(_dataBuffer, BoxOffset + 12 + sttsoffsetsize);
+                    sttsoffsetsize += chunkOffsetSize;
                 }
 
                 if (RingtoneExt == ".m4r")
