@@ -223,7 +223,7 @@ namespace RingToneMaker.Tests
         // Big-endian 32-bit fields, as MP4 boxes hold them.
         private static long Get32(byte[] file, int i)
         {
-            return ((long)file[i] << 24) | (file[i + 1] << 16) | (file[i + 2] << 8) | file[i + 3];
+            return (uint)((file[i] << 24) | (file[i + 1] << 16) | (file[i + 2] << 8) | file[i + 3]);
         }
 
         private static void Put32(byte[] file, int i, long value)
