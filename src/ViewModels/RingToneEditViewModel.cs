@@ -57,6 +57,9 @@ namespace RingToneMaker.ViewModels
         // To handle isolated storage stream for M4R
         private IsolatedStorageFileStream FileStreamM4r;
 
+        // Song copy stream the media element plays from
+        private IsolatedStorageFileStream _mediaStream;
+
         // ftyp for old ftyp box init data
         private byte[] _initDataBuffer;
 
@@ -95,6 +98,9 @@ namespace RingToneMaker.ViewModels
 
         // audio timescale
         private int _timescaleAudio;
+
+        // movie timescale
+        private UInt32 _timescaleMovie;
 
         // total audio samples
         private int _totalAudioSamples;
@@ -642,8 +648,9 @@ namespace RingToneMaker.ViewModels
 
                 // mvhd
                 locateBox(ref BoxOffset, "mvhd");
-                // mvhd duration lies 20 bytes past the type field (type, version/flags, creation
-                // and modification times, timescale). This is the version 0 layout.
+                // mvhd timescale and duration lie 16 and 20 bytes past the type field (type,
+                // version/flags, creation and modification times). This is the version 0 layout.
+                _timescaleMovie = GetUInt32(_dataBuffer, BoxOffset + 16);
                 _orgDuration = GetUInt32(_dataBuffer, BoxOffset + 20);
 
                 // mdhd
@@ -825,9 +832,11 @@ namespace RingToneMaker.ViewModels
 
                 // stco atom
                 BoxOffset = audioMediaHeaderOffset;
-                // Either name is accepted, but entries are always read as 4-byte offsets at +12.
+                // Either name is accepted. Entries start at +12, as 4-byte offsets in stco and
+                // 8-byte offsets in co64.
                 locateBox(ref BoxOffset, "stco", "co64");
                 sttsoffsetsize = 0;
+                uint chunkOffsetSize = fourccMatch(BoxOffset, "co64") ? 8u : 4u;
 
                 uint tempOldSTBlAudioSize4 = GetUInt32(_dataBuffer, BoxOffset - 4);
                 _oldSTBLAudioSize += tempOldSTBlAudioSize4;
@@ -835,7 +844,7 @@ namespace RingToneMaker.ViewModels
                 // get offset table entry count
                 temp_entryCount = GetInt32(_dataBuffer, BoxOffset + 8);
 
-                if (!TableFits(BoxOffset + 12, temp_entryCount, 4))
+                if (!TableFits(BoxOffset + 12, temp_entryCount, (int)chunkOffsetSize))
                 {
                     return false;
                 }
@@ -846,8 +855,8 @@ namespace RingToneMaker.ViewModels
                 // create the offset table
                 for (int k = 0; k < temp_entryCount; k++)
                 {
-                    _audioChunkOffset[k] = GetUInt32(_dataBuffer, BoxOffset + 12 + sttsoffsetsize);
-                    sttsoffsetsize += 4;
+                    _audioChunkOffset[k] = chunkOffsetSize == 8 ? GetUInt64(_dataBuffer, BoxOffset + 12 + sttsoffsetsize) : GetUInt32(_dataBuffer, BoxOffset + 12 + sttsoffsetsize);
+                    sttsoffsetsize += chunkOffsetSize;
                 }
 
                 if (RingtoneExt == ".m4r")
@@ -1330,15 +1339,15 @@ namespace RingToneMaker.ViewModels
 
                         if (RingtoneExt == ".m4r")
                         {
-                            // _newDuration is rescaled from 48000 to 90000 units, multiplying
-                            // first so no fraction of a second is lost. For example, 479,232 ×
-                            // 90000 / 48000 = 898,560.
-                            _newDurationM4r = (UInt64)_newDuration * 90000 / 48000;
+                            // _newDuration is rescaled from the audio to the movie timescale,
+                            // multiplying first so no fraction of a second is lost. For example,
+                            // 479,232 × 90000 / 48000 = 898,560.
+                            _newDurationM4r = (UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio;
                             InsertUInt32(_dataBuffer, (UInt32)_newDurationM4r, ref temp);
                         }
                         else
                         {
-                            InsertUInt32(_dataBuffer, _newDuration, ref temp);
+                            InsertUInt32(_dataBuffer, (UInt32)((UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio), ref temp);
                         }
                     }
 
@@ -1361,12 +1370,12 @@ namespace RingToneMaker.ViewModels
 
                         if (RingtoneExt == ".m4r")
                         {
-                            _newDurationM4r = (UInt64)_newDuration * 90000 / 48000;
+                            _newDurationM4r = (UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio;
                             InsertUInt32(_dataBuffer, (UInt32)_newDurationM4r, ref temp);
                         }
                         else
                         {
-                            InsertUInt32(_dataBuffer, _newDuration, ref temp);
+                            InsertUInt32(_dataBuffer, (UInt32)((UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio), ref temp);
                         }
                     }
 
@@ -1536,10 +1545,9 @@ namespace RingToneMaker.ViewModels
 
                 if (RingtoneExt == ".m4r")
                 {
-                    // The 32-byte M4R buffer holds ftyp followed by the 8-byte mdat header. It
-                    // fits only when ftyp is 24 bytes, and otherwise the write throws and false is
-                    // returned.
-                    _newInitDataBuffer = new byte[32];
+                    // The M4R buffer holds ftyp followed by the 8-byte mdat header, so the audio
+                    // written after it starts where the first chunk offset points.
+                    _newInitDataBuffer = new byte[i + 8];
                 }
                 else
                 {
@@ -2150,6 +2158,14 @@ namespace RingToneMaker.ViewModels
         {
             try
             {
+                // The media element reads the song copy while it plays, so its stream is closed
+                // here, before the copy is deleted.
+                if (_mediaStream != null)
+                {
+                    _mediaStream.Close();
+                    _mediaStream = null;
+                }
+
                 using (IsolatedStorageFile appStorage = IsolatedStorageFile.GetUserStoreForApplication())
                 {
                     if (appStorage.FileExists(FileFullName))
@@ -2296,9 +2312,9 @@ namespace RingToneMaker.ViewModels
         
         public bool SetMediaSource(MediaElement audioClip, string path)
         {
-            // The song is copied into app storage and attached only the first time. Later calls
-            // with a source already set return true without copying.
-            if (audioClip.Source == null)
+            // The song is copied into app storage and attached only the first time, or again once
+            // CleanUserStore has closed its stream. Later calls return true without copying.
+            if (audioClip.Source == null || _mediaStream == null)
             {
                 try
                 {
@@ -2309,10 +2325,11 @@ namespace RingToneMaker.ViewModels
 
                     using (IsolatedStorageFile appStorage = IsolatedStorageFile.GetUserStoreForApplication())
                     {
-                        using (IsolatedStorageFileStream tempStream = new IsolatedStorageFileStream(FileFullName, FileMode.Open, appStorage))
-                        {
-                           audioClip.SetSource(tempStream);
-                        }
+                        // The media element reads the stream while it plays, so it stays open
+                        // until CleanUserStore closes it. It is shared for reading, so that the
+                        // copy for editing and the AAC cut can read the song copy meanwhile.
+                        _mediaStream = new IsolatedStorageFileStream(FileFullName, FileMode.Open, FileAccess.Read, FileShare.Read, appStorage);
+                        audioClip.SetSource(_mediaStream);
                     }
 
 
@@ -2543,11 +2560,6 @@ namespace RingToneMaker.ViewModels
                                 {
                                     try
                                     {
-                                        if (j == 84)
-                                        {
-                                            _MDATDataLen = 2259;
-                                        }
-
                                         // get framepresent time.
                                         br.ReadBytes(24);
                                         _dataBuffer = br.ReadBytes(2);
@@ -2558,7 +2570,7 @@ namespace RingToneMaker.ViewModels
                                     }
                                     catch (Exception)
                                     {
-                                        _MDATDataLen = 2259;
+                                        return false;
                                     }
                                 }
                             }
@@ -2637,7 +2649,7 @@ namespace RingToneMaker.ViewModels
                                     }
                                     catch (Exception)
                                     {
-                                        _MDATDataLen = 2259;
+                                        return false;
                                     }
                                 }
                             }
@@ -2891,18 +2903,18 @@ namespace RingToneMaker.ViewModels
 
             using (IsolatedStorageFile appStorage = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                IsolatedStorageFileStream inputStream = new IsolatedStorageFileStream(inputFilename, FileMode.Open, appStorage);
+                IsolatedStorageFileStream inputStream = new IsolatedStorageFileStream(inputFilename, FileMode.Open, FileAccess.Read, FileShare.Read, appStorage);
 
                 inputStream.Seek(StartBytePos, SeekOrigin.Begin);
-                IsolatedStorageFileStream outputStream = new IsolatedStorageFileStream(outputFilename, FileMode.Create, appStorage);
-
-                using (BinaryReader input = new BinaryReader(inputStream))
+                using (IsolatedStorageFileStream outputStream = new IsolatedStorageFileStream(outputFilename, FileMode.Create, appStorage))
                 {
-                    outputStream.Write(input.ReadBytes((int)EndBytePos), 0, (int)EndBytePos);
+                    using (BinaryReader input = new BinaryReader(inputStream))
+                    {
+                        outputStream.Write(input.ReadBytes((int)EndBytePos), 0, (int)EndBytePos);
+                    }
                 }
 
                 inputStream.Close();
-                outputStream.Close();
                 retVal = true;
             }
 
@@ -2921,7 +2933,7 @@ namespace RingToneMaker.ViewModels
 
             using (IsolatedStorageFile appStorage = IsolatedStorageFile.GetUserStoreForApplication())
             {
-                using (IsolatedStorageFileStream inputStream = new IsolatedStorageFileStream(inputFilename, FileMode.Open, appStorage))
+                using (IsolatedStorageFileStream inputStream = new IsolatedStorageFileStream(inputFilename, FileMode.Open, FileAccess.Read, FileShare.Read, appStorage))
                 {
                     using (BinaryReader input = new BinaryReader(inputStream))
                     {
