@@ -17,7 +17,7 @@ namespace RingToneMaker.Models
     public class SelectedArtist
     {
         public Artist selectedArtist {get; set;}
-        public String slectedArtistName {get; set;}
+        public String selectedArtistName {get; set;}
         public int selectedArtistIndex { get; set; }
         public Album selectedArtist_Album { get; set; }
         public String selectedArtist_Album_Name { get; set; }
@@ -151,19 +151,19 @@ namespace RingToneMaker.Models
                     ListItemMetaData listItemData = new ListItemMetaData();
                     // The count is looked up by the playlist's position in enumeration order, so
                     // index must advance in step with the foreach.
-                    int count1 = WPRunTime.GetCountOfSelectedCat(RingtoneMakerRuntime.TMusicCatKey.EnumMusicCat_PlayList, index);
+                    int songCount = WPRunTime.GetCountOfSelectedCat(RingtoneMakerRuntime.TMusicCatKey.EnumMusicCat_PlayList, index);
                     listItemData.ItemIndex = index++;
                     // A count of one gets the singular text. Zero and counts above one get the
                     // plural text with the number filled in. Negative counts leave ExtraObject
                     // unset.
-                    if (count1 == 1)
+                    if (songCount == 1)
                     {
                         listItemData.ExtraObject = AppResources.NwwpRingtoneMakerPlaylistSongAmountSingularText;
 
                     }
-                    else if (count1 > 1 || count1 == 0) //Showing "0 Songs" is fine for playlists but not fine for other categories
+                    else if (songCount > 1 || songCount == 0) //Showing "0 Songs" is fine for playlists but not fine for other categories
                     {
-                        listItemData.ExtraObject = CreateText(count1);
+                        listItemData.ExtraObject = CreateText(songCount);
                     }
                     listItemData.ItemTitle = playlist.Name;
                     _playlists.Add(listItemData);

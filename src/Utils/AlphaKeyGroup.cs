@@ -93,11 +93,11 @@ namespace RingToneMaker.Utils
                 if (!slg.SupportsPhonetics)
                 {
                     // The cast assumes each item is a ListItemMetaData.
-                    ListItemMetaData item2h = item as ListItemMetaData;
+                    ListItemMetaData listItem = item as ListItemMetaData;
                     string[] result = null;
-                    if (item2h.ItemTitle != null)
+                    if (listItem.ItemTitle != null)
                     {
-                        result = item2h.ItemTitle.Split(' ');
+                        result = listItem.ItemTitle.Split(' ');
                     }
                     else
                     { 

@@ -14,11 +14,11 @@ namespace RingToneMaker.Utils
     class SearchUtils
     {
         /// <summary>
-        /// Returns one flag per character of vCardText. markedCount sums the lengths of the words
+        /// Returns one flag per character of itemText. markedCount sums the lengths of the words
         /// found, wordCount is the number of search words, and textIndex is left at the last word's
         /// match position or -1.
         /// </summary>
-        public static bool[] highlightedLetters(string vCardText, string searchText, out int markedCount, out int wordCount, ref int textIndex)
+        public static bool[] highlightedLetters(string itemText, string searchText, out int markedCount, out int wordCount, ref int textIndex)
         {
             CompareInfo compare = CultureInfo.CurrentUICulture.CompareInfo;
 
@@ -38,29 +38,29 @@ namespace RingToneMaker.Utils
                 textArray[0] = searchText;
             }
             
-            bool[] highlightArray = new bool[vCardText.Length];
+            bool[] highlightArray = new bool[itemText.Length];
 
             foreach (var word in textArray)
             {
-                textIndex = compare.IndexOf(vCardText, word, CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace | CompareOptions.IgnoreKanaType | CompareOptions.IgnoreWidth);
+                textIndex = compare.IndexOf(itemText, word, CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace | CompareOptions.IgnoreKanaType | CompareOptions.IgnoreWidth);
 
                 // While the match starts on a character that is already highlighted, the search
                 // runs again from one place further right.
                 while (textIndex > -1 && highlightArray[textIndex])
-                    textIndex = compare.IndexOf(vCardText, word, textIndex + 1, CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace | CompareOptions.IgnoreKanaType | CompareOptions.IgnoreWidth);
+                    textIndex = compare.IndexOf(itemText, word, textIndex + 1, CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace | CompareOptions.IgnoreKanaType | CompareOptions.IgnoreWidth);
 
                 if (textIndex > 0)
                 {
-                    char prev = vCardText[textIndex - 1];
+                    char prev = itemText[textIndex - 1];
                     // A match preceded by a letter sits inside a word, so search again further on
                     // until a match starts a word. E.g. "Anna Nash" with "na": the first hit at 2
                     // follows 'n', the next at 5 follows a space, so characters 5 and 6 get
                     // marked.
-                    while (Char.IsLetter(prev) && textIndex != -1 && textIndex+1 <vCardText.Length)
+                    while (Char.IsLetter(prev) && textIndex != -1 && textIndex+1 <itemText.Length)
                     {
-                        textIndex = compare.IndexOf(vCardText, word, textIndex+1, CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace | CompareOptions.IgnoreKanaType | CompareOptions.IgnoreWidth);
+                        textIndex = compare.IndexOf(itemText, word, textIndex+1, CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace | CompareOptions.IgnoreKanaType | CompareOptions.IgnoreWidth);
                         if (textIndex != -1) {
-                            prev = vCardText[textIndex - 1];
+                            prev = itemText[textIndex - 1];
                         }
                     }
 

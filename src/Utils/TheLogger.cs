@@ -52,7 +52,6 @@ namespace RingToneMaker.Utils
             }
             catch (Exception e)
             {
-                string sss = e.Message;
             }
         }
 

@@ -200,8 +200,7 @@ namespace RingToneMaker.Utils
             // Exactly 1.0, the value the table gives for dark, counts as the dark theme; the cast
             // throws if the resource is missing or is not a double.
             double opacity = (double)Application.Current.Resources["PhoneDarkThemeOpacity"];
-            double temp = 1.0;
-            return opacity == temp;
+            return opacity == 1.0;
         }
 
         /// <summary>

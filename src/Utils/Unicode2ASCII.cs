@@ -21,11 +21,10 @@ namespace RingToneMaker.Utils
         /// <summary>
         /// Convert a text field. Only converts the characters that appear in repl
         /// </summary>
-        /// <param name="Inp"></param>
+        /// <param name="input"></param>
         /// <returns></returns>
-        public static string Convert(string Inp)
+        public static string Convert(string input)
         {
-            string input = Inp;
             // Characters are mapped one by one, so the result always has the same length as the
             // input.
             var res = input.Select(c => { char d; return repl.TryGetValue(c, out d) ? d : c; });

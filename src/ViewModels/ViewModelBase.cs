@@ -249,11 +249,11 @@ namespace RingToneMaker.ViewModels
                         }
                 }
             }
-            catch (Exception crxcptn)
+            catch (Exception ex)
             {
                 // A failure in the extension lookup is logged and swallowed, so the flags already
                 // set above keep their values.
-                RingtoneMakerLogger.Log("song selection exception: " + crxcptn.Message);
+                RingtoneMakerLogger.Log("song selection exception: " + ex.Message);
             }
         }
 
@@ -273,21 +273,21 @@ namespace RingToneMaker.ViewModels
                 return TSupportedAudioFormatType.ESupportedTypeError;
             }
 
-            TSupportedAudioFormatType found1 = TSupportedAudioFormatType.ESupportedTypeNone;
+            TSupportedAudioFormatType found = TSupportedAudioFormatType.ESupportedTypeNone;
             try
             {
-                if (!AudioDictionary.TryGetValue(fileExt, out found1))
+                if (!AudioDictionary.TryGetValue(fileExt, out found))
                 {
-                    found1 = TSupportedAudioFormatType.ESupportedTypeNone;
+                    found = TSupportedAudioFormatType.ESupportedTypeNone;
                 }
             }
-            catch (Exception crxcptn)
+            catch (Exception ex)
             {
-                RingtoneMakerLogger.Log("Launcher MatchDialCode exception: " + crxcptn.Message);
-                found1 = TSupportedAudioFormatType.ESupportedTypeError;
+                RingtoneMakerLogger.Log("Launcher MatchDialCode exception: " + ex.Message);
+                found = TSupportedAudioFormatType.ESupportedTypeError;
             }
 
-            return found1;
+            return found;
         }
 
         #endregion

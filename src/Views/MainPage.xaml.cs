@@ -28,7 +28,7 @@ namespace RingToneMaker.Views
     public partial class MainPage : MainPageCore
     {
         // os version that is GDR3
-        const int _validAKVersion = 10491;
+        const int _gdr3Build = 10491;
         
         /// <summary>
         /// Initializes the <see cref="MainPage"/> class.
@@ -173,7 +173,7 @@ namespace RingToneMaker.Views
         {
             Version systemVersion = System.Environment.OSVersion.Version;
             // GDR3 counts as build 10491 or later on OS major version 8.
-            if (systemVersion.Major == 8 && systemVersion.Build >= MainPage._validAKVersion)
+            if (systemVersion.Major == 8 && systemVersion.Build >= MainPage._gdr3Build)
             {
                 return true;
             }
