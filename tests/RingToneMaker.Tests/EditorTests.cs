@@ -7,7 +7,7 @@ using Xunit;
 namespace RingToneMaker.Tests
 {
     /// <summary>
-    /// Jobs 8 to 14 and 18: trimming each format, preview, make another, the editor hint.
+    /// Trimming each format, preview, make another, the editor hint.
     /// </summary>
     public class EditorTests : PhoneTest
     {

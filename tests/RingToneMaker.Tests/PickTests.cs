@@ -4,7 +4,7 @@ using Xunit;
 namespace RingToneMaker.Tests
 {
     /// <summary>
-    /// Jobs 2 to 7: reaching the editor from each list, and the error notes on the way.
+    /// Reaching the editor from each list, and the error notes on the way.
     /// </summary>
     public class PickTests : PhoneTest
     {

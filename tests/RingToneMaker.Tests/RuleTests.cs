@@ -12,7 +12,7 @@ using Xunit;
 namespace RingToneMaker.Tests
 {
     /// <summary>
-    /// The rules the jobs rest on: grouping, search matching, size limits, header checks.
+    /// The rules the pages rest on: grouping, search matching, size limits, header checks.
     /// </summary>
     public class RuleTests : PhoneTest
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace RingToneMaker.Tests
 {
     /// <summary>
-    /// Jobs 1, 15, 16 and 17: start, about, settings, theme.
+    /// Start, about, settings, theme.
     /// </summary>
     public class StartTests : PhoneTest
     {
