@@ -108,12 +108,11 @@ namespace RingToneMaker.Utils
             /*
              * We need to use the same list order as the one has been displayed to user.
              */
-            int random = WPRandom.array[songIndex];
+            songIndex = WPRandom.array[songIndex];
             // songIndex now holds the stored index found at the shown position, so the component
             // sees the order the user was shown. The lookup above is outside the try, so a
             // position outside WPRandom.array throws to the caller instead of returning an empty
             // string.
-            songIndex = random;
             try
             {
                 return Instance().GetIndexedStringAttribute(attribute, songIndex);
@@ -129,10 +128,9 @@ namespace RingToneMaker.Utils
             /*
              * We need to use the same list order as the one has been displayed to user.
              */
-            int random = WPRandom.array[songIndex];
+            songIndex = WPRandom.array[songIndex];
             // Same remapping as the string version, and the lookup is also outside the try; -1 is
             // the failure value.
-            songIndex = random;
 
             try
             {
