@@ -392,11 +392,11 @@ namespace RingToneMaker.ViewModels
                 // can read the selection.
                 songCollection.SelectedSongPath = SelectedSongPath;
 
-                // Get truncate point
-                int truncPoint = WPRunTime.GetIndexedIntAttribute(TSongIntAttribute.EnumSongIntAttribute_Length, index);
+                // Get file size
+                int fileSize = WPRunTime.GetIndexedIntAttribute(TSongIntAttribute.EnumSongIntAttribute_Length, index);
 
                 // Get file name and set
-                StripInformation(truncPoint);
+                StripInformation(fileSize);
             }
             catch (Exception)
             {
