@@ -732,10 +732,10 @@ namespace RingToneMaker.ViewModels
                 // belong to the same song.
                 SelectedSongPath = WPRunTime.GetSelectedStringAttribute(Top_catKey, Sub_catKey, itemIndex, songIndex, theItemIndex, TSongStringAttribute.EnumSongStringAttribute_FileName);
                 songCollection.SelectedSongPath = SelectedSongPath;
-                int songLength = WPRunTime.GetSelectedStringAttribute(Top_catKey, Sub_catKey, itemIndex, songIndex, theItemIndex, TSongIntAttribute.EnumSongIntAttribute_Length);
+                int fileSize = WPRunTime.GetSelectedStringAttribute(Top_catKey, Sub_catKey, itemIndex, songIndex, theItemIndex, TSongIntAttribute.EnumSongIntAttribute_Length);
 
                 // The length from the runtime is passed on unchanged to trimming.
-                StripInformation(songLength);
+                StripInformation(fileSize);
                 RingtoneMakerLogger.LogWhen(RingtoneMakerLogger.LogTiming.Exit);
             }
             catch (System.Exception)
