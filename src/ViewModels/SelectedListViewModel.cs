@@ -682,7 +682,7 @@ namespace RingToneMaker.ViewModels
             TMusicSpecificKeyType Sub_catKey = TMusicSpecificKeyType.EnumMusicSpecificKey_TOP;
             // -99 is passed when there is no album within an artist. It is only replaced for the
             // albums-by-artist case.
-            int theItemIndex = -99;
+            int artistAlbumIndex = -99;
             int itemIndex = -1;
             // Artist pages have no SelectedItem index to use, so the artist index is set in the
             // switch below instead.
@@ -719,7 +719,7 @@ namespace RingToneMaker.ViewModels
                     }
                     else if (Sub_catKey == TMusicSpecificKeyType.EnumMusicSpecificKey_AlbumsByArtist)
                     {
-                        theItemIndex = songCollection.TheArtist.selectedArtist_Album_index;
+                        artistAlbumIndex = songCollection.TheArtist.selectedArtist_Album_index;
                     }
                     itemIndex = songCollection.TheArtist.selectedArtistIndex;
 
@@ -730,9 +730,9 @@ namespace RingToneMaker.ViewModels
             {
                 // Both lookups must use the same keys and indexes, so the path and the length
                 // belong to the same song.
-                SelectedSongPath = WPRunTime.GetSelectedStringAttribute(Top_catKey, Sub_catKey, itemIndex, songIndex, theItemIndex, TSongStringAttribute.EnumSongStringAttribute_FileName);
+                SelectedSongPath = WPRunTime.GetSelectedStringAttribute(Top_catKey, Sub_catKey, itemIndex, songIndex, artistAlbumIndex, TSongStringAttribute.EnumSongStringAttribute_FileName);
                 songCollection.SelectedSongPath = SelectedSongPath;
-                int fileSize = WPRunTime.GetSelectedStringAttribute(Top_catKey, Sub_catKey, itemIndex, songIndex, theItemIndex, TSongIntAttribute.EnumSongIntAttribute_Length);
+                int fileSize = WPRunTime.GetSelectedStringAttribute(Top_catKey, Sub_catKey, itemIndex, songIndex, artistAlbumIndex, TSongIntAttribute.EnumSongIntAttribute_Length);
 
                 // The length from the runtime is passed on unchanged to trimming.
                 StripInformation(fileSize);
