@@ -617,18 +617,18 @@ namespace RingToneMaker.ViewModels
                 }
             }
 
-            int k = 0;
+            int albumIndex = 0;
 
             int artistIndex = songCollection.TheArtist.selectedArtistIndex;
-            AlbumCollection Artist_albums = songCollection.CurrentLib.Artists[artistIndex].Albums;
-            foreach (Album a in Artist_albums)
+            AlbumCollection artistAlbums = songCollection.CurrentLib.Artists[artistIndex].Albums;
+            foreach (Album a in artistAlbums)
             {
                 ListItemMetaData pivotitem = new ListItemMetaData();
                 pivotitem.ItemTitle = a.Name;
                 pivotitem.ItemSubTitle = a.Artist.Name;
                 // The album rows are numbered 0, 1, 2 in collection order. That number is the
                 // album index used later as selectedArtist_Album_index.
-                pivotitem.ItemIndex = k++;
+                pivotitem.ItemIndex = albumIndex++;
                 this.ListData2.Add(pivotitem);
             }
 
