@@ -662,8 +662,8 @@ namespace RingToneMaker.ViewModels
         // count of albums of selected artist
         public int CountArtistAlbum()
         {
-            int j = songCollection.TheArtist.selectedArtistIndex;
-            return songCollection.CurrentLib.Artists[j].Albums.Count();
+            int artistIndex = songCollection.TheArtist.selectedArtistIndex;
+            return songCollection.CurrentLib.Artists[artistIndex].Albums.Count();
         }
 
         public void FetchSelectedSongInformation(Song song, int songIndex)
