@@ -31,7 +31,7 @@ namespace RingToneMaker.ViewModels
         private string albumArtistName;
         private object _reservedObject;
         private List<ListItemMetaData> _listData;
-        private List<ListItemMetaData> _listData2;
+        private List<ListItemMetaData> _albumListData;
         private List<AlphaKeyGroup<ListItemMetaData>> _artist_albums;
         private bool noPlaylistAvailable;
         private bool noSongAvailable;
@@ -123,16 +123,16 @@ namespace RingToneMaker.ViewModels
             }
         }
 
-        public List<ListItemMetaData> ListData2
+        public List<ListItemMetaData> AlbumListData
         {
             get
             {
-                return _listData2;
+                return _albumListData;
             }
             set
             {
-                _listData2 = value;
-                NotifyPropertyChanged("ListData2");
+                _albumListData = value;
+                NotifyPropertyChanged("AlbumListData");
             }
         }
 
@@ -298,10 +298,10 @@ namespace RingToneMaker.ViewModels
                 this.ListData.Clear();
                 this.ListData.Capacity = 0;    
             }
-            if (this.ListData2 != null)
+            if (this.AlbumListData != null)
             {
-                this.ListData2.Clear();
-                this.ListData2.Capacity = 0;    
+                this.AlbumListData.Clear();
+                this.AlbumListData.Capacity = 0;    
             }            
             
             GC.Collect();
@@ -584,7 +584,7 @@ namespace RingToneMaker.ViewModels
             RingtoneMakerLogger.LogWhen(RingtoneMakerLogger.LogTiming.Enter);
 
             this.ListData = new List<ListItemMetaData>();
-            this.ListData2 = new List<ListItemMetaData>();
+            this.AlbumListData = new List<ListItemMetaData>();
 
             // for artist song
             int j = songCollection.TheArtist.selectedArtistIndex;
@@ -629,7 +629,7 @@ namespace RingToneMaker.ViewModels
                 // The album rows are numbered 0, 1, 2 in collection order. That number is the
                 // album index used later as selectedArtist_Album_index.
                 pivotitem.ItemIndex = albumIndex++;
-                this.ListData2.Add(pivotitem);
+                this.AlbumListData.Add(pivotitem);
             }
 
             try
@@ -643,9 +643,9 @@ namespace RingToneMaker.ViewModels
                     }
                 }
 
-                if (this.ListData2 != null)
+                if (this.AlbumListData != null)
                 {
-                    this.Album_Songs = AlphaKeyGroup<ListItemMetaData>.CreateGroups(ListData2, System.Threading.Thread.CurrentThread.CurrentCulture, (ListItemMetaData l) => { return l.ItemTitle; }, true);
+                    this.Album_Songs = AlphaKeyGroup<ListItemMetaData>.CreateGroups(AlbumListData, System.Threading.Thread.CurrentThread.CurrentCulture, (ListItemMetaData l) => { return l.ItemTitle; }, true);
                 }
 
                 // IsArtDataLoaded is only set once both groupings succeed, and the catch leaves it
