@@ -87,10 +87,10 @@ namespace RingToneMaker.Views
             try
             {
 
-                var lls = (sender as LongListSelector).SelectedItem as ListItemMetaData;
+                var selectedItem = (sender as LongListSelector).SelectedItem as ListItemMetaData;
                 (sender as LongListSelector).SelectedItem = null;
                 
-                if (lls == null)
+                if (selectedItem == null)
                 {
                     
                     // A null selection returns before navigating, so the page stays in place.
@@ -98,7 +98,7 @@ namespace RingToneMaker.Views
                 }
                 // ItemIndex is the album's position in the artist's album collection, the same
                 // index used when the cover is loaded.
-                ViewModel.songCollection.TheArtist.selectedArtist_Album_index = lls.ItemIndex;
+                ViewModel.songCollection.TheArtist.selectedArtist_Album_index = selectedItem.ItemIndex;
                 
 
             }
@@ -119,25 +119,25 @@ namespace RingToneMaker.Views
 
             ViewModel.songCollection.ArtistSubType = ArtistPivotItemtype.EnumitemArtistSongs;
 
-            var lls = (sender as LongListSelector).SelectedItem as ListItemMetaData;
+            var selectedItem = (sender as LongListSelector).SelectedItem as ListItemMetaData;
 
             (sender as LongListSelector).SelectedItem = null;
             
-            if (lls == null)
+            if (selectedItem == null)
                 return;
                
             // MusicIndex identifies the song and is stored in the ViewModel and in the artist
             // selection as well as used for this lookup.
-            ViewModel.songCollection.SelectedSong = ViewModel.GetSong(lls.MusicIndex, PivotItemtype.EnumItemArtist);
-            ViewModel.TheSongIndex = lls.MusicIndex;
+            ViewModel.songCollection.SelectedSong = ViewModel.GetSong(selectedItem.MusicIndex, PivotItemtype.EnumItemArtist);
+            ViewModel.TheSongIndex = selectedItem.MusicIndex;
             ViewModel.IsDrmProtected = ViewModel.songCollection.SelectedSong.IsProtected;
-            ViewModel.songCollection.TheArtist.selectedArtist_song_index = lls.MusicIndex;
+            ViewModel.songCollection.TheArtist.selectedArtist_song_index = selectedItem.MusicIndex;
             // If fetching the song's details throws, the method shows an error note and returns
             // without navigating.
             try
             {
                 ViewModel.FetchSelectedSongInformation(ViewModel.songCollection.SelectedSong,
-                                            lls.MusicIndex);
+                                            selectedItem.MusicIndex);
             }
             catch (Exception)
             {
