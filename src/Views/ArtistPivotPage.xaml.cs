@@ -189,16 +189,14 @@ namespace RingToneMaker.Views
         {
             RingtoneMakerLogger.LogCurrentMemoryUsage(RingtoneMakerLogger.LogTiming.Enter);
 
-            ContentPresenter i = e.Container;
-            if (i != null)
+            ContentPresenter content = e.Container;
+            if (content != null)
             {
-                object obj = i.DataContext;
-
-                var lls = obj as ListItemMetaData;
-                if (lls != null && lls.ExtraObject != null)
+                var itemData = content.DataContext as ListItemMetaData;
+                if (itemData != null && itemData.ExtraObject != null)
                 {
-                    ((BitmapImage)lls.ExtraObject).UriSource = null;
-                    lls.ExtraObject = null;
+                    ((BitmapImage)itemData.ExtraObject).UriSource = null;
+                    itemData.ExtraObject = null;
                     GC.Collect();
                 }
             }
@@ -211,22 +209,20 @@ namespace RingToneMaker.Views
             {
                 RingtoneMakerLogger.LogCurrentMemoryUsage(RingtoneMakerLogger.LogTiming.Enter);
 
-                ContentPresenter i = e.Container;
+                ContentPresenter content = e.Container;
                 
-                if (i != null)
+                if (content != null)
                 {
-                    object obj = i.DataContext;
-
-                    var lls = obj as ListItemMetaData;
+                    var itemData = content.DataContext as ListItemMetaData;
                     // A cover is built only when the item has none yet, so a realized item that
                     // still holds its bitmap keeps it.
-                    if (lls != null && lls.ExtraObject == null)
+                    if (itemData != null && itemData.ExtraObject == null)
                     {
                         SelectedArtist theArtist = ViewModel.songCollection.TheArtist;
                         // The album comes from the library artist at selectedArtistIndex; for
                         // example, ItemIndex 2 takes the third album of that artist.
                         AlbumCollection collection = ViewModel.songCollection.CurrentLib.Artists[theArtist.selectedArtistIndex].Albums;
-                        Album albumEntity = collection[lls.ItemIndex];
+                        Album albumEntity = collection[itemData.ItemIndex];
 
                         BitmapImage bitmap = new BitmapImage();
                         using (Stream art = ViewModel.songCollection.GetTheAlbumArt(albumEntity))
@@ -234,13 +230,13 @@ namespace RingToneMaker.Views
                             bitmap.SetSource(art);
                         }
                         
-                        lls.ExtraObject = bitmap;
+                        itemData.ExtraObject = bitmap;
                         // Setting DataContext to null and back forces the bindings to read the
                         // item again, so the new cover is shown.
-                        if (i.DataContext != null)
+                        if (content.DataContext != null)
                         {
-                            i.DataContext = null;
-                            i.DataContext = lls;
+                            content.DataContext = null;
+                            content.DataContext = itemData;
                         }
                         
                     }
