@@ -133,7 +133,7 @@ namespace RingToneMaker.Views
         /// An empty search shows every text block. Otherwise, each StackPanel named "songContainer"
         /// has its first two TextBlocks highlighted, and both are hidden when neither matches.
         /// </summary>
-        private void UpdateSearchResult1()
+        private void HighlightSearchResult()
         {
 
             if (this.searchBox.Text == null || this.searchBox.Text.Length < 1)
