@@ -142,19 +142,14 @@ namespace RingToneMaker.Views
                 return;
             }
 
-            var filteredItems = (from n in
-                                     (from n in this.RecurseChildren<StackPanel>(songListSelector)
-                                      where n.Name == "songContainer"
-                                      select n).ToList<StackPanel>()
-                                 where true
+            var filteredItems = (from n in this.RecurseChildren<StackPanel>(songListSelector)
+                                 where n.Name == "songContainer"
                                  select n).ToList();
 
-            int i = 1;
             foreach (StackPanel stackPanel in filteredItems)
             {
                 bool flag2 = true;
                 bool flag3 = true;
-                i++;
                 TextBlock child = stackPanel.Children[0] as TextBlock;
                 TextBlock block2 = stackPanel.Children[1] as TextBlock;
                 string str = this.searchBox.Text.ToLower();
