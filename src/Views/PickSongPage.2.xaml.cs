@@ -148,22 +148,22 @@ namespace RingToneMaker.Views
 
             foreach (StackPanel stackPanel in filteredItems)
             {
-                bool flag2 = true;
-                bool flag3 = true;
-                TextBlock child = stackPanel.Children[0] as TextBlock;
-                TextBlock block2 = stackPanel.Children[1] as TextBlock;
-                string str = this.searchBox.Text.ToLower();
-                flag2 = this.HighLightText(ref child, str);
-                flag3 = this.HighLightText(ref block2, str);
-                if (!flag2 && !flag3)
+                bool titleMatched = true;
+                bool subTitleMatched = true;
+                TextBlock titleBlock = stackPanel.Children[0] as TextBlock;
+                TextBlock subTitleBlock = stackPanel.Children[1] as TextBlock;
+                string searchText = this.searchBox.Text.ToLower();
+                titleMatched = this.HighLightText(ref titleBlock, searchText);
+                subTitleMatched = this.HighLightText(ref subTitleBlock, searchText);
+                if (!titleMatched && !subTitleMatched)
                 {
-                    child.Visibility = Visibility.Collapsed;
-                    block2.Visibility = Visibility.Collapsed;
+                    titleBlock.Visibility = Visibility.Collapsed;
+                    subTitleBlock.Visibility = Visibility.Collapsed;
                 }
                 else
                 {
-                    child.Visibility = Visibility.Visible;
-                    block2.Visibility = Visibility.Visible;
+                    titleBlock.Visibility = Visibility.Visible;
+                    subTitleBlock.Visibility = Visibility.Visible;
                 }
             }
         }
