@@ -180,9 +180,9 @@ namespace RingToneMaker.Views
                 int count = VisualTreeHelper.GetChildrenCount(root);
                 for (int i = 0; i < count; i++)
                 {
-                    foreach (T iteratorVariable2 in this.RecurseChildren<T>(VisualTreeHelper.GetChild(root, i)))
+                    foreach (T descendant in this.RecurseChildren<T>(VisualTreeHelper.GetChild(root, i)))
                     {
-                        yield return iteratorVariable2;
+                        yield return descendant;
                     }
                 }
             }
