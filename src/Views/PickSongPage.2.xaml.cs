@@ -228,7 +228,7 @@ namespace RingToneMaker.Views
             this.ApplicationBar.Buttons.Add(searchApplicationBarMenu);
 
             ApplicationBarMenuItem aboutAppMenuItem = new ApplicationBarMenuItem(AppResources.NwwpRingtoneMakerAboutPageTitleTextblockText);
-            aboutAppMenuItem.Click += (object e, EventArgs o) =>
+            aboutAppMenuItem.Click += (object o, EventArgs e) =>
             {
                 Navigate(new Uri("/Views/AboutPage.xaml", UriKind.RelativeOrAbsolute), NavigationPage.EffectType.Flip);
             };
