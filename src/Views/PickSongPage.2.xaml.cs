@@ -198,13 +198,13 @@ namespace RingToneMaker.Views
                 this.ApplicationBar = ThemeManager.CreateApplicationBar();
             }
 
-            ApplicationBarIconButton searchApplicationBarMenu = new ApplicationBarIconButton(new Uri("/Assets/appbar.feature.search.rest.png", UriKind.Relative))
+            ApplicationBarIconButton searchButton = new ApplicationBarIconButton(new Uri("/Assets/appbar.feature.search.rest.png", UriKind.Relative))
             {
                 IsEnabled = true,
                 Text = AppResources.NwwpRingtoneMakerSearchIconButtonText
             };
-            searchApplicationBarMenu.Text.ToUpperInvariant();
-            searchApplicationBarMenu.Click += (object o, EventArgs e) =>
+            searchButton.Text.ToUpperInvariant();
+            searchButton.Click += (object o, EventArgs e) =>
             {
                 ViewModel.IsSearchVisible = true;
                 ViewModel.IsVisible = false;
@@ -225,7 +225,7 @@ namespace RingToneMaker.Views
                 this.songListSelector.GroupHeaderTemplate = null;
                 this.ViewModel.LoadData(isAppStarting: false);
             };
-            this.ApplicationBar.Buttons.Add(searchApplicationBarMenu);
+            this.ApplicationBar.Buttons.Add(searchButton);
 
             ApplicationBarMenuItem aboutAppMenuItem = new ApplicationBarMenuItem(AppResources.NwwpRingtoneMakerAboutPageTitleTextblockText);
             aboutAppMenuItem.Click += (object o, EventArgs e) =>
