@@ -507,12 +507,10 @@ namespace RingToneMaker.Views
         private void On_albumslistSelector_ItemUnrealized(object sender, ItemRealizationEventArgs e)
         {
             RingtoneMakerLogger.LogCurrentMemoryUsage(RingtoneMakerLogger.LogTiming.Enter);
-            LongListSelector selector = sender as LongListSelector;
             ContentPresenter content = e.Container;
             if (content != null)
             {
-                object dataContext = content.DataContext;
-                ListItemMetaData itemData = dataContext as ListItemMetaData;
+                ListItemMetaData itemData = content.DataContext as ListItemMetaData;
                 if (itemData != null && itemData.AlbumArt != null)
                 {
                     // Image was loaded before - clear it to free memory.
@@ -528,12 +526,10 @@ namespace RingToneMaker.Views
         private void On_albumslistSelector_ItemRealized(object sender, ItemRealizationEventArgs e)
         {
             RingtoneMakerLogger.LogCurrentMemoryUsage(RingtoneMakerLogger.LogTiming.Enter);
-            LongListSelector selector = sender as LongListSelector;
             ContentPresenter content = e.Container;
             if (content != null)
             {
-                object dataContext = content.DataContext;
-                ListItemMetaData itemData = dataContext as ListItemMetaData;
+                ListItemMetaData itemData = content.DataContext as ListItemMetaData;
                 // Art is decoded only when the item has none yet, so an item that is realized
                 // again keeps the image it already has.
                 if (itemData != null && itemData.AlbumArt == null)
