@@ -597,7 +597,7 @@ namespace RingToneMaker.Views
 
             bool returnedFlag = false;
             bool isOtherWord = false;
-            bool isFound = false;
+            bool isUnmatched = false;
 
             textBlock.Text.ToLower();
 
@@ -645,7 +645,7 @@ namespace RingToneMaker.Views
                     // written out plain.
                     if (nameParts[i].Length < LegalSearchParts[j].Length)
                     {
-                        isFound = true;
+                        isUnmatched = true;
                         break;
                     }
 
@@ -714,12 +714,12 @@ namespace RingToneMaker.Views
                     }
                     else if (!isOtherWord)
                     {
-                        isFound = true;
+                        isUnmatched = true;
                         break;
                     }
                     else
                     {
-                        isFound = true;
+                        isUnmatched = true;
                         break;
 
                     }
@@ -727,7 +727,7 @@ namespace RingToneMaker.Views
 
                 // An unmatched word is written in white, after any words still waiting in the
                 // buffer.
-                if (isFound)
+                if (isUnmatched)
                 {
                     Run remainder = new Run();
 
@@ -748,7 +748,7 @@ namespace RingToneMaker.Views
 
                     remainder.Foreground = new SolidColorBrush(Colors.White);
                     textBlock.Inlines.Add(remainder);
-                    isFound = false;
+                    isUnmatched = false;
                 }
                 // Words still buffered at the end of a pass are highlighted against every search
                 // word they start with.
