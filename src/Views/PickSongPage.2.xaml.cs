@@ -604,9 +604,9 @@ namespace RingToneMaker.Views
             var nameParts = textBlock.Text.Split(' ');
             var searchParts = searchText.Split(' ');
             // Names of 20 or more words are not highlighted. This also keeps the 20-slot
-            // DynamicSearcherText buffer large enough for any waiting words.
+            // waitingWords buffer large enough for any waiting words.
             if (nameParts.Length >= 20) return false; //Avoid search for names of 20 words or more
-            var DynamicSearcherText = new string[20];
+            var waitingWords = new string[20];
             int hasTextCount = 0;
             // Empty parts from repeated spaces are dropped. For example, "a  b" splits to ["a",
             // "", "b"] and becomes ["a", "b"].
@@ -675,11 +675,11 @@ namespace RingToneMaker.Views
                             // position, and then the buffer is emptied.
                             if (isOtherWord)
                             {
-                                DynamicSearcherText[WaitingWordsCount] = nameParts[i];
+                                waitingWords[WaitingWordsCount] = nameParts[i];
                                 WaitingWordsCount++;
                                 for (int iLop = 0; iLop < WaitingWordsCount; iLop++)
                                 {
-                                    string sSearched = DynamicSearcherText[iLop].Substring(0, LegalSearchParts[iLop].Length);
+                                    string sSearched = waitingWords[iLop].Substring(0, LegalSearchParts[iLop].Length);
                                     if (sSearched.ToLower() == LegalSearchParts[iLop])
                                     {
                                         Run run = new Run();
@@ -688,7 +688,7 @@ namespace RingToneMaker.Views
                                         textBlock.Inlines.Add(run);
 
                                         Run run2 = new Run();
-                                        run2.Text = DynamicSearcherText[iLop].Substring(LegalSearchParts[iLop].Length) + " ";
+                                        run2.Text = waitingWords[iLop].Substring(LegalSearchParts[iLop].Length) + " ";
                                         run2.Foreground = new SolidColorBrush(Colors.White);
                                         textBlock.Inlines.Add(run2);
                                         returnedFlag = true;
@@ -704,7 +704,7 @@ namespace RingToneMaker.Views
                         {
                             // An earlier search word matched. The name word is buffered until the
                             // following search words are checked against the next name words.
-                            DynamicSearcherText[WaitingWordsCount] = nameParts[i];
+                            waitingWords[WaitingWordsCount] = nameParts[i];
                             if ((j <= LegalSearchParts.Length - 2) && (i <= nameParts.Length - 2) && LegalSearchParts[j + 1].Length != 0)
                                 i++;
                             WaitingWordsCount++;
@@ -735,7 +735,7 @@ namespace RingToneMaker.Views
                     {
                         for (int x = 0; x < WaitingWordsCount; x++)
                         {
-                            remainder.Text = remainder.Text + DynamicSearcherText[x] + " ";
+                            remainder.Text = remainder.Text + waitingWords[x] + " ";
                         }
                         WaitingWordsCount = 0;
                     }
@@ -761,9 +761,9 @@ namespace RingToneMaker.Views
                         {
                             if (LegalSearchParts[j].Length != 0)
                             {
-                                if (DynamicSearcherText[iLop].Length >= LegalSearchParts[j].Length)
+                                if (waitingWords[iLop].Length >= LegalSearchParts[j].Length)
                                 {
-                                    string sSearched = DynamicSearcherText[iLop].Substring(0, LegalSearchParts[j].Length);
+                                    string sSearched = waitingWords[iLop].Substring(0, LegalSearchParts[j].Length);
                                     if (sSearched.ToLower() == LegalSearchParts[j])
                                     {
                                         Run run = new Run();
@@ -772,7 +772,7 @@ namespace RingToneMaker.Views
                                         textBlock.Inlines.Add(run);
 
                                         Run run2 = new Run();
-                                        run2.Text = DynamicSearcherText[iLop].Substring(LegalSearchParts[j].Length) + " ";
+                                        run2.Text = waitingWords[iLop].Substring(LegalSearchParts[j].Length) + " ";
                                         run2.Foreground = new SolidColorBrush(Colors.White);
                                         textBlock.Inlines.Add(run2);
                                         returnedFlag = true;
