@@ -31,7 +31,7 @@ namespace RingToneMaker.ViewModels
         private string albumArtistName;
         private object _reservedObject;
         private List<ListItemMetaData> _listData;
-        private List<ListItemMetaData> _listData2;
+        private List<ListItemMetaData> _albumListData;
         private List<AlphaKeyGroup<ListItemMetaData>> _artist_albums;
         private bool noPlaylistAvailable;
         private bool noSongAvailable;
@@ -123,16 +123,16 @@ namespace RingToneMaker.ViewModels
             }
         }
 
-        public List<ListItemMetaData> ListData2
+        public List<ListItemMetaData> AlbumListData
         {
             get
             {
-                return _listData2;
+                return _albumListData;
             }
             set
             {
-                _listData2 = value;
-                NotifyPropertyChanged("ListData2");
+                _albumListData = value;
+                NotifyPropertyChanged("AlbumListData");
             }
         }
 
@@ -298,10 +298,10 @@ namespace RingToneMaker.ViewModels
                 this.ListData.Clear();
                 this.ListData.Capacity = 0;    
             }
-            if (this.ListData2 != null)
+            if (this.AlbumListData != null)
             {
-                this.ListData2.Clear();
-                this.ListData2.Capacity = 0;    
+                this.AlbumListData.Clear();
+                this.AlbumListData.Capacity = 0;    
             }            
             
             GC.Collect();
@@ -584,7 +584,7 @@ namespace RingToneMaker.ViewModels
             RingtoneMakerLogger.LogWhen(RingtoneMakerLogger.LogTiming.Enter);
 
             this.ListData = new List<ListItemMetaData>();
-            this.ListData2 = new List<ListItemMetaData>();
+            this.AlbumListData = new List<ListItemMetaData>();
 
             // for artist song
             int j = songCollection.TheArtist.selectedArtistIndex;
@@ -617,19 +617,19 @@ namespace RingToneMaker.ViewModels
                 }
             }
 
-            int k = 0;
+            int albumIndex = 0;
 
             int artistIndex = songCollection.TheArtist.selectedArtistIndex;
-            AlbumCollection Artist_albums = songCollection.CurrentLib.Artists[artistIndex].Albums;
-            foreach (Album a in Artist_albums)
+            AlbumCollection artistAlbums = songCollection.CurrentLib.Artists[artistIndex].Albums;
+            foreach (Album a in artistAlbums)
             {
                 ListItemMetaData pivotitem = new ListItemMetaData();
                 pivotitem.ItemTitle = a.Name;
                 pivotitem.ItemSubTitle = a.Artist.Name;
                 // The album rows are numbered 0, 1, 2 in collection order. That number is the
                 // album index used later as selectedArtist_Album_index.
-                pivotitem.ItemIndex = k++;
-                this.ListData2.Add(pivotitem);
+                pivotitem.ItemIndex = albumIndex++;
+                this.AlbumListData.Add(pivotitem);
             }
 
             try
@@ -643,9 +643,9 @@ namespace RingToneMaker.ViewModels
                     }
                 }
 
-                if (this.ListData2 != null)
+                if (this.AlbumListData != null)
                 {
-                    this.Album_Songs = AlphaKeyGroup<ListItemMetaData>.CreateGroups(ListData2, System.Threading.Thread.CurrentThread.CurrentCulture, (ListItemMetaData l) => { return l.ItemTitle; }, true);
+                    this.Album_Songs = AlphaKeyGroup<ListItemMetaData>.CreateGroups(AlbumListData, System.Threading.Thread.CurrentThread.CurrentCulture, (ListItemMetaData l) => { return l.ItemTitle; }, true);
                 }
 
                 // IsArtDataLoaded is only set once both groupings succeed, and the catch leaves it
@@ -662,8 +662,8 @@ namespace RingToneMaker.ViewModels
         // count of albums of selected artist
         public int CountArtistAlbum()
         {
-            int j = songCollection.TheArtist.selectedArtistIndex;
-            return songCollection.CurrentLib.Artists[j].Albums.Count();
+            int artistIndex = songCollection.TheArtist.selectedArtistIndex;
+            return songCollection.CurrentLib.Artists[artistIndex].Albums.Count();
         }
 
         public void FetchSelectedSongInformation(Song song, int songIndex)
@@ -682,7 +682,7 @@ namespace RingToneMaker.ViewModels
             TMusicSpecificKeyType Sub_catKey = TMusicSpecificKeyType.EnumMusicSpecificKey_TOP;
             // -99 is passed when there is no album within an artist. It is only replaced for the
             // albums-by-artist case.
-            int theItemIndex = -99;
+            int artistAlbumIndex = -99;
             int itemIndex = -1;
             // Artist pages have no SelectedItem index to use, so the artist index is set in the
             // switch below instead.
@@ -719,7 +719,7 @@ namespace RingToneMaker.ViewModels
                     }
                     else if (Sub_catKey == TMusicSpecificKeyType.EnumMusicSpecificKey_AlbumsByArtist)
                     {
-                        theItemIndex = songCollection.TheArtist.selectedArtist_Album_index;
+                        artistAlbumIndex = songCollection.TheArtist.selectedArtist_Album_index;
                     }
                     itemIndex = songCollection.TheArtist.selectedArtistIndex;
 
@@ -730,12 +730,12 @@ namespace RingToneMaker.ViewModels
             {
                 // Both lookups must use the same keys and indexes, so the path and the length
                 // belong to the same song.
-                SelectedSongPath = WPRunTime.GetSelectedStringAttribute(Top_catKey, Sub_catKey, itemIndex, songIndex, theItemIndex, TSongStringAttribute.EnumSongStringAttribute_FileName);
+                SelectedSongPath = WPRunTime.GetSelectedStringAttribute(Top_catKey, Sub_catKey, itemIndex, songIndex, artistAlbumIndex, TSongStringAttribute.EnumSongStringAttribute_FileName);
                 songCollection.SelectedSongPath = SelectedSongPath;
-                int songLength = WPRunTime.GetSelectedStringAttribute(Top_catKey, Sub_catKey, itemIndex, songIndex, theItemIndex, TSongIntAttribute.EnumSongIntAttribute_Length);
+                int fileSize = WPRunTime.GetSelectedStringAttribute(Top_catKey, Sub_catKey, itemIndex, songIndex, artistAlbumIndex, TSongIntAttribute.EnumSongIntAttribute_Length);
 
                 // The length from the runtime is passed on unchanged to trimming.
-                StripInformation(songLength);
+                StripInformation(fileSize);
                 RingtoneMakerLogger.LogWhen(RingtoneMakerLogger.LogTiming.Exit);
             }
             catch (System.Exception)

@@ -87,10 +87,10 @@ namespace RingToneMaker.Views
             try
             {
 
-                var lls = (sender as LongListSelector).SelectedItem as ListItemMetaData;
+                var selectedItem = (sender as LongListSelector).SelectedItem as ListItemMetaData;
                 (sender as LongListSelector).SelectedItem = null;
                 
-                if (lls == null)
+                if (selectedItem == null)
                 {
                     
                     // A null selection returns before navigating, so the page stays in place.
@@ -98,7 +98,7 @@ namespace RingToneMaker.Views
                 }
                 // ItemIndex is the album's position in the artist's album collection, the same
                 // index used when the cover is loaded.
-                ViewModel.songCollection.TheArtist.selectedArtist_Album_index = lls.ItemIndex;
+                ViewModel.songCollection.TheArtist.selectedArtist_Album_index = selectedItem.ItemIndex;
                 
 
             }
@@ -119,25 +119,25 @@ namespace RingToneMaker.Views
 
             ViewModel.songCollection.ArtistSubType = ArtistPivotItemtype.EnumitemArtistSongs;
 
-            var lls = (sender as LongListSelector).SelectedItem as ListItemMetaData;
+            var selectedItem = (sender as LongListSelector).SelectedItem as ListItemMetaData;
 
             (sender as LongListSelector).SelectedItem = null;
             
-            if (lls == null)
+            if (selectedItem == null)
                 return;
                
             // MusicIndex identifies the song and is stored in the ViewModel and in the artist
             // selection as well as used for this lookup.
-            ViewModel.songCollection.SelectedSong = ViewModel.GetSong(lls.MusicIndex, PivotItemtype.EnumItemArtist);
-            ViewModel.TheSongIndex = lls.MusicIndex;
+            ViewModel.songCollection.SelectedSong = ViewModel.GetSong(selectedItem.MusicIndex, PivotItemtype.EnumItemArtist);
+            ViewModel.TheSongIndex = selectedItem.MusicIndex;
             ViewModel.IsDrmProtected = ViewModel.songCollection.SelectedSong.IsProtected;
-            ViewModel.songCollection.TheArtist.selectedArtist_song_index = lls.MusicIndex;
+            ViewModel.songCollection.TheArtist.selectedArtist_song_index = selectedItem.MusicIndex;
             // If fetching the song's details throws, the method shows an error note and returns
             // without navigating.
             try
             {
                 ViewModel.FetchSelectedSongInformation(ViewModel.songCollection.SelectedSong,
-                                            lls.MusicIndex);
+                                            selectedItem.MusicIndex);
             }
             catch (Exception)
             {
@@ -189,16 +189,14 @@ namespace RingToneMaker.Views
         {
             RingtoneMakerLogger.LogCurrentMemoryUsage(RingtoneMakerLogger.LogTiming.Enter);
 
-            ContentPresenter i = e.Container;
-            if (i != null)
+            ContentPresenter content = e.Container;
+            if (content != null)
             {
-                object obj = i.DataContext;
-
-                var lls = obj as ListItemMetaData;
-                if (lls != null && lls.ExtraObject != null)
+                var itemData = content.DataContext as ListItemMetaData;
+                if (itemData != null && itemData.ExtraObject != null)
                 {
-                    ((BitmapImage)lls.ExtraObject).UriSource = null;
-                    lls.ExtraObject = null;
+                    ((BitmapImage)itemData.ExtraObject).UriSource = null;
+                    itemData.ExtraObject = null;
                     GC.Collect();
                 }
             }
@@ -211,22 +209,20 @@ namespace RingToneMaker.Views
             {
                 RingtoneMakerLogger.LogCurrentMemoryUsage(RingtoneMakerLogger.LogTiming.Enter);
 
-                ContentPresenter i = e.Container;
+                ContentPresenter content = e.Container;
                 
-                if (i != null)
+                if (content != null)
                 {
-                    object obj = i.DataContext;
-
-                    var lls = obj as ListItemMetaData;
+                    var itemData = content.DataContext as ListItemMetaData;
                     // A cover is built only when the item has none yet, so a realized item that
                     // still holds its bitmap keeps it.
-                    if (lls != null && lls.ExtraObject == null)
+                    if (itemData != null && itemData.ExtraObject == null)
                     {
                         SelectedArtist theArtist = ViewModel.songCollection.TheArtist;
                         // The album comes from the library artist at selectedArtistIndex; for
                         // example, ItemIndex 2 takes the third album of that artist.
                         AlbumCollection collection = ViewModel.songCollection.CurrentLib.Artists[theArtist.selectedArtistIndex].Albums;
-                        Album albumEntity = collection[lls.ItemIndex];
+                        Album albumEntity = collection[itemData.ItemIndex];
 
                         BitmapImage bitmap = new BitmapImage();
                         using (Stream art = ViewModel.songCollection.GetTheAlbumArt(albumEntity))
@@ -234,13 +230,13 @@ namespace RingToneMaker.Views
                             bitmap.SetSource(art);
                         }
                         
-                        lls.ExtraObject = bitmap;
+                        itemData.ExtraObject = bitmap;
                         // Setting DataContext to null and back forces the bindings to read the
                         // item again, so the new cover is shown.
-                        if (i.DataContext != null)
+                        if (content.DataContext != null)
                         {
-                            i.DataContext = null;
-                            i.DataContext = lls;
+                            content.DataContext = null;
+                            content.DataContext = itemData;
                         }
                         
                     }

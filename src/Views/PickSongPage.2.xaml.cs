@@ -133,7 +133,7 @@ namespace RingToneMaker.Views
         /// An empty search shows every text block. Otherwise, each StackPanel named "songContainer"
         /// has its first two TextBlocks highlighted, and both are hidden when neither matches.
         /// </summary>
-        private void UpdateSearchResult1()
+        private void HighlightSearchResult()
         {
 
             if (this.searchBox.Text == null || this.searchBox.Text.Length < 1)
@@ -142,33 +142,28 @@ namespace RingToneMaker.Views
                 return;
             }
 
-            var filteredItems = (from n in
-                                     (from n in this.RecurseChildren<StackPanel>(songListSelector)
-                                      where n.Name == "songContainer"
-                                      select n).ToList<StackPanel>()
-                                 where true
+            var filteredItems = (from n in this.RecurseChildren<StackPanel>(songListSelector)
+                                 where n.Name == "songContainer"
                                  select n).ToList();
 
-            int i = 1;
             foreach (StackPanel stackPanel in filteredItems)
             {
-                bool flag2 = true;
-                bool flag3 = true;
-                i++;
-                TextBlock child = stackPanel.Children[0] as TextBlock;
-                TextBlock block2 = stackPanel.Children[1] as TextBlock;
-                string str = this.searchBox.Text.ToLower();
-                flag2 = this.HighLightText(ref child, str);
-                flag3 = this.HighLightText(ref block2, str);
-                if (!flag2 && !flag3)
+                bool titleMatched = true;
+                bool subTitleMatched = true;
+                TextBlock titleBlock = stackPanel.Children[0] as TextBlock;
+                TextBlock subTitleBlock = stackPanel.Children[1] as TextBlock;
+                string searchText = this.searchBox.Text.ToLower();
+                titleMatched = this.HighLightText(ref titleBlock, searchText);
+                subTitleMatched = this.HighLightText(ref subTitleBlock, searchText);
+                if (!titleMatched && !subTitleMatched)
                 {
-                    child.Visibility = Visibility.Collapsed;
-                    block2.Visibility = Visibility.Collapsed;
+                    titleBlock.Visibility = Visibility.Collapsed;
+                    subTitleBlock.Visibility = Visibility.Collapsed;
                 }
                 else
                 {
-                    child.Visibility = Visibility.Visible;
-                    block2.Visibility = Visibility.Visible;
+                    titleBlock.Visibility = Visibility.Visible;
+                    subTitleBlock.Visibility = Visibility.Visible;
                 }
             }
         }
@@ -185,9 +180,9 @@ namespace RingToneMaker.Views
                 int count = VisualTreeHelper.GetChildrenCount(root);
                 for (int i = 0; i < count; i++)
                 {
-                    foreach (T iteratorVariable2 in this.RecurseChildren<T>(VisualTreeHelper.GetChild(root, i)))
+                    foreach (T descendant in this.RecurseChildren<T>(VisualTreeHelper.GetChild(root, i)))
                     {
-                        yield return iteratorVariable2;
+                        yield return descendant;
                     }
                 }
             }
@@ -203,13 +198,13 @@ namespace RingToneMaker.Views
                 this.ApplicationBar = ThemeManager.CreateApplicationBar();
             }
 
-            ApplicationBarIconButton searchApplicationBarMenu = new ApplicationBarIconButton(new Uri("/Assets/appbar.feature.search.rest.png", UriKind.Relative))
+            ApplicationBarIconButton searchButton = new ApplicationBarIconButton(new Uri("/Assets/appbar.feature.search.rest.png", UriKind.Relative))
             {
                 IsEnabled = true,
                 Text = AppResources.NwwpRingtoneMakerSearchIconButtonText
             };
-            searchApplicationBarMenu.Text.ToUpperInvariant();
-            searchApplicationBarMenu.Click += (object o, EventArgs e) =>
+            searchButton.Text.ToUpperInvariant();
+            searchButton.Click += (object o, EventArgs e) =>
             {
                 ViewModel.IsSearchVisible = true;
                 ViewModel.IsVisible = false;
@@ -230,10 +225,10 @@ namespace RingToneMaker.Views
                 this.songListSelector.GroupHeaderTemplate = null;
                 this.ViewModel.LoadData(isAppStarting: false);
             };
-            this.ApplicationBar.Buttons.Add(searchApplicationBarMenu);
+            this.ApplicationBar.Buttons.Add(searchButton);
 
             ApplicationBarMenuItem aboutAppMenuItem = new ApplicationBarMenuItem(AppResources.NwwpRingtoneMakerAboutPageTitleTextblockText);
-            aboutAppMenuItem.Click += (object e, EventArgs o) =>
+            aboutAppMenuItem.Click += (object o, EventArgs e) =>
             {
                 Navigate(new Uri("/Views/AboutPage.xaml", UriKind.RelativeOrAbsolute), NavigationPage.EffectType.Flip);
             };
@@ -512,12 +507,10 @@ namespace RingToneMaker.Views
         private void On_albumslistSelector_ItemUnrealized(object sender, ItemRealizationEventArgs e)
         {
             RingtoneMakerLogger.LogCurrentMemoryUsage(RingtoneMakerLogger.LogTiming.Enter);
-            LongListSelector selector = sender as LongListSelector;
             ContentPresenter content = e.Container;
             if (content != null)
             {
-                object dataContext = content.DataContext;
-                ListItemMetaData itemData = dataContext as ListItemMetaData;
+                ListItemMetaData itemData = content.DataContext as ListItemMetaData;
                 if (itemData != null && itemData.AlbumArt != null)
                 {
                     // Image was loaded before - clear it to free memory.
@@ -533,12 +526,10 @@ namespace RingToneMaker.Views
         private void On_albumslistSelector_ItemRealized(object sender, ItemRealizationEventArgs e)
         {
             RingtoneMakerLogger.LogCurrentMemoryUsage(RingtoneMakerLogger.LogTiming.Enter);
-            LongListSelector selector = sender as LongListSelector;
             ContentPresenter content = e.Container;
             if (content != null)
             {
-                object dataContext = content.DataContext;
-                ListItemMetaData itemData = dataContext as ListItemMetaData;
+                ListItemMetaData itemData = content.DataContext as ListItemMetaData;
                 // Art is decoded only when the item has none yet, so an item that is realized
                 // again keeps the image it already has.
                 if (itemData != null && itemData.AlbumArt == null)
@@ -606,16 +597,16 @@ namespace RingToneMaker.Views
 
             bool returnedFlag = false;
             bool isOtherWord = false;
-            bool isFound = false;
+            bool isUnmatched = false;
 
             textBlock.Text.ToLower();
 
             var nameParts = textBlock.Text.Split(' ');
             var searchParts = searchText.Split(' ');
             // Names of 20 or more words are not highlighted. This also keeps the 20-slot
-            // DynamicSearcherText buffer large enough for any waiting words.
+            // waitingWords buffer large enough for any waiting words.
             if (nameParts.Length >= 20) return false; //Avoid search for names of 20 words or more
-            var DynamicSearcherText = new string[20];
+            var waitingWords = new string[20];
             int hasTextCount = 0;
             // Empty parts from repeated spaces are dropped. For example, "a  b" splits to ["a",
             // "", "b"] and becomes ["a", "b"].
@@ -654,7 +645,7 @@ namespace RingToneMaker.Views
                     // written out plain.
                     if (nameParts[i].Length < LegalSearchParts[j].Length)
                     {
-                        isFound = true;
+                        isUnmatched = true;
                         break;
                     }
 
@@ -684,11 +675,11 @@ namespace RingToneMaker.Views
                             // position, and then the buffer is emptied.
                             if (isOtherWord)
                             {
-                                DynamicSearcherText[WaitingWordsCount] = nameParts[i];
+                                waitingWords[WaitingWordsCount] = nameParts[i];
                                 WaitingWordsCount++;
                                 for (int iLop = 0; iLop < WaitingWordsCount; iLop++)
                                 {
-                                    string sSearched = DynamicSearcherText[iLop].Substring(0, LegalSearchParts[iLop].Length);
+                                    string sSearched = waitingWords[iLop].Substring(0, LegalSearchParts[iLop].Length);
                                     if (sSearched.ToLower() == LegalSearchParts[iLop])
                                     {
                                         Run run = new Run();
@@ -697,7 +688,7 @@ namespace RingToneMaker.Views
                                         textBlock.Inlines.Add(run);
 
                                         Run run2 = new Run();
-                                        run2.Text = DynamicSearcherText[iLop].Substring(LegalSearchParts[iLop].Length) + " ";
+                                        run2.Text = waitingWords[iLop].Substring(LegalSearchParts[iLop].Length) + " ";
                                         run2.Foreground = new SolidColorBrush(Colors.White);
                                         textBlock.Inlines.Add(run2);
                                         returnedFlag = true;
@@ -713,7 +704,7 @@ namespace RingToneMaker.Views
                         {
                             // An earlier search word matched. The name word is buffered until the
                             // following search words are checked against the next name words.
-                            DynamicSearcherText[WaitingWordsCount] = nameParts[i];
+                            waitingWords[WaitingWordsCount] = nameParts[i];
                             if ((j <= LegalSearchParts.Length - 2) && (i <= nameParts.Length - 2) && LegalSearchParts[j + 1].Length != 0)
                                 i++;
                             WaitingWordsCount++;
@@ -723,12 +714,12 @@ namespace RingToneMaker.Views
                     }
                     else if (!isOtherWord)
                     {
-                        isFound = true;
+                        isUnmatched = true;
                         break;
                     }
                     else
                     {
-                        isFound = true;
+                        isUnmatched = true;
                         break;
 
                     }
@@ -736,7 +727,7 @@ namespace RingToneMaker.Views
 
                 // An unmatched word is written in white, after any words still waiting in the
                 // buffer.
-                if (isFound)
+                if (isUnmatched)
                 {
                     Run remainder = new Run();
 
@@ -744,7 +735,7 @@ namespace RingToneMaker.Views
                     {
                         for (int x = 0; x < WaitingWordsCount; x++)
                         {
-                            remainder.Text = remainder.Text + DynamicSearcherText[x] + " ";
+                            remainder.Text = remainder.Text + waitingWords[x] + " ";
                         }
                         WaitingWordsCount = 0;
                     }
@@ -757,7 +748,7 @@ namespace RingToneMaker.Views
 
                     remainder.Foreground = new SolidColorBrush(Colors.White);
                     textBlock.Inlines.Add(remainder);
-                    isFound = false;
+                    isUnmatched = false;
                 }
                 // Words still buffered at the end of a pass are highlighted against every search
                 // word they start with.
@@ -770,9 +761,9 @@ namespace RingToneMaker.Views
                         {
                             if (LegalSearchParts[j].Length != 0)
                             {
-                                if (DynamicSearcherText[iLop].Length >= LegalSearchParts[j].Length)
+                                if (waitingWords[iLop].Length >= LegalSearchParts[j].Length)
                                 {
-                                    string sSearched = DynamicSearcherText[iLop].Substring(0, LegalSearchParts[j].Length);
+                                    string sSearched = waitingWords[iLop].Substring(0, LegalSearchParts[j].Length);
                                     if (sSearched.ToLower() == LegalSearchParts[j])
                                     {
                                         Run run = new Run();
@@ -781,7 +772,7 @@ namespace RingToneMaker.Views
                                         textBlock.Inlines.Add(run);
 
                                         Run run2 = new Run();
-                                        run2.Text = DynamicSearcherText[iLop].Substring(LegalSearchParts[j].Length) + " ";
+                                        run2.Text = waitingWords[iLop].Substring(LegalSearchParts[j].Length) + " ";
                                         run2.Foreground = new SolidColorBrush(Colors.White);
                                         textBlock.Inlines.Add(run2);
                                         returnedFlag = true;
