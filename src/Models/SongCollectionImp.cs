@@ -83,31 +83,31 @@ namespace RingToneMaker.Models
                 // holds one, or they run past the end.
                 int[] allmp3IndexList = WPRunTime.GetAllMp3IndexList(count);
                 RingtoneMakerLogger.LogCurrentMemoryUsage(RingtoneMakerLogger.LogTiming.Middle);
-                WPRandom.array = new int[count];
-                // This pass copies each library song index into WPRandom.array, then overwrites
-                // the entry with its own position, so index i in the list refers to slot i of
-                // WPRandom.array. With entries {4, 9, -1}, WPRandom.array starts {4, 9, ...} and
-                // the list becomes {0, 1, -1}.
+                WPRandom.librarySongIndex = new int[count];
+                // This pass copies each library song index into WPRandom.librarySongIndex, then
+                // overwrites the entry with its own position, so index i in the list refers to slot
+                // i of WPRandom.librarySongIndex. With entries {4, 9, -1}, WPRandom.librarySongIndex
+                // starts {4, 9, ...} and the list becomes {0, 1, -1}.
                 if (allmp3IndexList != null && allmp3IndexList[0] != -1)
                 {
                     for (int i = 0; allmp3IndexList[i] != -1; i++)
                     {
-                        WPRandom.array[i] = allmp3IndexList[i];
+                        WPRandom.librarySongIndex[i] = allmp3IndexList[i];
                         allmp3IndexList[i] = i;
                     }
                 }
 
                 // This pass has to come after the rewrite above, so MusicIndex holds the position
                 // (0, 1, ...) and not the raw library index. The songs[...] lookup maps that
-                // position back to the library index through WPRandom.array.
+                // position back to the library index through WPRandom.librarySongIndex.
                 if (allmp3IndexList != null && allmp3IndexList[0] != -1)
                 {
                     for (int i = 0; allmp3IndexList[i] != -1; i++)
                     {
                         ListItemMetaData listItemMetaData = new ListItemMetaData();
                         listItemMetaData.MusicIndex = allmp3IndexList[i];
-                        listItemMetaData.ItemTitle = songs[WPRandom.array[i]].Name;
-                        listItemMetaData.ItemSubTitle = songs[WPRandom.array[i]].Artist.Name;
+                        listItemMetaData.ItemTitle = songs[WPRandom.librarySongIndex[i]].Name;
+                        listItemMetaData.ItemSubTitle = songs[WPRandom.librarySongIndex[i]].Artist.Name;
                         listItemMetaData.ItemIndex = i;
                         _songs.Add(listItemMetaData);
                     }

@@ -13,7 +13,7 @@ namespace RingToneMaker.Utils
         #endregion
 
         #region Static Fields
-        public static int[] array;
+        public static int[] librarySongIndex;
         #endregion
 
         #region Public Methods

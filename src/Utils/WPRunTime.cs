@@ -3,7 +3,7 @@
  * copy files and read song, artist and album data. Every wrapper catches exceptions and returns a
  * fallback instead: false, an empty string, -1, null or 0. The emulator is handled apart: the
  * driver counts as valid, and copying writes a bundled audio asset instead of the source file.
- * Song index lookups first remap the index through WPRandom.array.
+ * Song index lookups first remap the index through WPRandom.librarySongIndex.
  */
 using System;
 using RingtoneMakerRuntime;
@@ -108,11 +108,11 @@ namespace RingToneMaker.Utils
             /*
              * We need to use the same list order as the one has been displayed to user.
              */
-            songIndex = WPRandom.array[songIndex];
+            songIndex = WPRandom.librarySongIndex[songIndex];
             // songIndex now holds the stored index found at the shown position, so the component
             // sees the order the user was shown. The lookup above is outside the try, so a
-            // position outside WPRandom.array throws to the caller instead of returning an empty
-            // string.
+            // position outside WPRandom.librarySongIndex throws to the caller instead of returning an
+            // empty string.
             try
             {
                 return Instance().GetIndexedStringAttribute(attribute, songIndex);
@@ -128,7 +128,7 @@ namespace RingToneMaker.Utils
             /*
              * We need to use the same list order as the one has been displayed to user.
              */
-            songIndex = WPRandom.array[songIndex];
+            songIndex = WPRandom.librarySongIndex[songIndex];
             // Same remapping as the string version, and the lookup is also outside the try; -1 is
             // the failure value.
 

@@ -321,9 +321,9 @@ namespace RingToneMaker.ViewModels
         public Song SelectedSong(int theSongIndex)
         {
             // The index is a position in the song list, mapped to the current library's song
-            // list through WPRandom.array, so CurrentLib must be set and the index in range, or
-            // this throws.
-            return songCollection.CurrentLib.Songs[WPRandom.array[theSongIndex]];
+            // list through WPRandom.librarySongIndex, so CurrentLib must be set and the index in
+            // range, or this throws.
+            return songCollection.CurrentLib.Songs[WPRandom.librarySongIndex[theSongIndex]];
         }
 
         public void CleanList()

@@ -125,7 +125,7 @@ namespace RingToneMaker.ViewModels
             set { isFilePathEmpty = value; }
         }
 
-        public bool IsFilePahTooLong
+        public bool IsFilePathTooLong
         {
             get { return isFilePathTooLong; }
             set { isFilePathTooLong = value; }
@@ -212,7 +212,7 @@ namespace RingToneMaker.ViewModels
             IsFileCorrupted = fileSize == 0 ? true : false;
             IsFilePathEmpty = (SelectedSongPath != null) ? false : true;
             Int32 selectedPathLen = (selectedSongPath != null) ? selectedSongPath.Length : 0;
-            IsFilePahTooLong = false;
+            IsFilePathTooLong = false;
 
             try
             {

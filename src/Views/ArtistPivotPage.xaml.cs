@@ -168,7 +168,7 @@ namespace RingToneMaker.Views
             // A corrupted file, an unsupported format, an empty path and an overlong path all
             // share one notice.
             if (ViewModel.IsFileCorrupted || !ViewModel.IsFormatSupported ||
-                           ViewModel.IsFilePathEmpty || ViewModel.IsFilePahTooLong)
+                           ViewModel.IsFilePathEmpty || ViewModel.IsFilePathTooLong)
             {
                 Nac.LogEvent("ArtistPivotPage", "format_not_supported", LogLevel.Secondary);
                 ErrorNotes.DisplayErrorNote(ErrorNotes.ErrorCases.errorFormatNotSupported);

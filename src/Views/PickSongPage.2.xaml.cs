@@ -78,13 +78,13 @@ namespace RingToneMaker.Views
 
         /// <summary>
         /// Fills each song's subtitle with its artist name, looked up by MusicIndex through
-        /// WPRandom.array in the current library, then reloads the data.
+        /// WPRandom.librarySongIndex in the current library, then reloads the data.
         /// </summary>
         private void LoadingSongArtistNames()
         {
             foreach (var item in ViewModel.songCollection.PivotItemSongs)
             {
-                item.ItemSubTitle = ViewModel.songCollection.CurrentLib.Songs[WPRandom.array[item.MusicIndex]].Artist.Name;
+                item.ItemSubTitle = ViewModel.songCollection.CurrentLib.Songs[WPRandom.librarySongIndex[item.MusicIndex]].Artist.Name;
             }
             ViewModel.LoadData(isAppStarting:false);
             
@@ -375,7 +375,7 @@ namespace RingToneMaker.Views
                 return;
             }
 
-            else if (!ViewModel.IsFormatSupported || ViewModel.IsFilePahTooLong)
+            else if (!ViewModel.IsFormatSupported || ViewModel.IsFilePathTooLong)
             {
                 Nac.LogEvent(this.GetType().Name, "format_not_supported", Models.LogLevel.Secondary);
                 ErrorNotes.DisplayErrorNote(ErrorNotes.ErrorCases.errorFormatNotSupported);

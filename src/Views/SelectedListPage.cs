@@ -123,7 +123,7 @@ namespace RingToneMaker.Views
                     return;
                 }
 
-                if (ViewModel.IsFileCorrupted || !ViewModel.IsFormatSupported || ViewModel.IsFilePathEmpty || ViewModel.IsFilePahTooLong)
+                if (ViewModel.IsFileCorrupted || !ViewModel.IsFormatSupported || ViewModel.IsFilePathEmpty || ViewModel.IsFilePathTooLong)
                 {
                     Nac.LogEvent("SelectListPage", "format_not_supported", LogLevel.Secondary);
 
