@@ -307,7 +307,7 @@ namespace RingToneMaker.ViewModels
             {
                 // The hint is hidden for good once the stored run count reaches 4. OnClosing never
                 // raises it past 4.
-                if (appSettings.Contains(APP_RUN_TIME_KEY) && (int)appSettings["APP_RUN_TIME"] >= 4) {
+                if (appSettings.Contains(APP_RUN_TIME_KEY) && (int)appSettings[APP_RUN_TIME_KEY] >= 4) {
                     return true;
                 }
                 return flickHintConsumed;
