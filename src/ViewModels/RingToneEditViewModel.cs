@@ -667,11 +667,10 @@ namespace RingToneMaker.ViewModels
                 int audioFrameTimestamp = 0;
 
                 
-                  uint tempOldSTBlAudioSize = GetUInt32(_dataBuffer, BoxOffset - 4);
                   // _oldSTBLAudioSize sums the sizes of every table that will be replaced: stts,
                   // stsc, stsz, stco, plus ctts for M4R. BuildNewMOOVBox skips exactly this many
                   // bytes.
-                  _oldSTBLAudioSize = tempOldSTBlAudioSize;
+                  _oldSTBLAudioSize = GetUInt32(_dataBuffer, BoxOffset - 4);
 
                   // The entry count follows type and version/flags at +8. Entries start at +12, 8
                   // bytes each.
@@ -726,8 +725,7 @@ namespace RingToneMaker.ViewModels
                 BoxOffset = audioMediaHeaderOffset;
                 locateBox(ref BoxOffset, "stsc");
 
-                uint tempOldSTBlAudioSize2 = GetUInt32(_dataBuffer, BoxOffset - 4);
-                _oldSTBLAudioSize += tempOldSTBlAudioSize2;
+                _oldSTBLAudioSize += GetUInt32(_dataBuffer, BoxOffset - 4);
 
                 temp_entryCount = GetInt32(_dataBuffer, BoxOffset + 8);
 
@@ -818,8 +816,7 @@ namespace RingToneMaker.ViewModels
                 BoxOffset = audioMediaHeaderOffset;
                 locateBox(ref BoxOffset, "stsz");
                 sttsoffsetsize = 0;
-                uint tempOldSTBlAudioSize1 = GetUInt32(_dataBuffer, BoxOffset - 4);
-                _oldSTBLAudioSize += tempOldSTBlAudioSize1;
+                _oldSTBLAudioSize += GetUInt32(_dataBuffer, BoxOffset - 4);
                
                     _audioSampleSize = new int[_totalAudioSamples];
                     for (i = 0; i < _totalAudioSamples; i++)
@@ -838,8 +835,7 @@ namespace RingToneMaker.ViewModels
                 sttsoffsetsize = 0;
                 uint chunkOffsetSize = fourccMatch(BoxOffset, "co64") ? 8u : 4u;
 
-                uint tempOldSTBlAudioSize4 = GetUInt32(_dataBuffer, BoxOffset - 4);
-                _oldSTBLAudioSize += tempOldSTBlAudioSize4;
+                _oldSTBLAudioSize += GetUInt32(_dataBuffer, BoxOffset - 4);
 
                 // get offset table entry count
                 temp_entryCount = GetInt32(_dataBuffer, BoxOffset + 8);
@@ -864,8 +860,7 @@ namespace RingToneMaker.ViewModels
                     sttsoffsetsize = 0;
                     BoxOffset = audioMediaHeaderOffset;
                     locateBox(ref BoxOffset, "ctts");
-                    uint tempOldSTBlAudioSize3 = GetUInt32(_dataBuffer, BoxOffset - 4);
-                    _oldSTBLAudioSize += tempOldSTBlAudioSize3;
+                    _oldSTBLAudioSize += GetUInt32(_dataBuffer, BoxOffset - 4);
 
                     int temp_entryCount1 = GetInt32(_dataBuffer, BoxOffset + 8);
 
