@@ -685,7 +685,7 @@ namespace RingToneMaker.ViewModels
                   _audioSampleDelta = new int[temp_entryCount];
 
                   uint sttsoffsetsize = 4;
-                  int temp = 0;
+                  int sampleCount = 0;
 
                   int i;
 
@@ -693,22 +693,22 @@ namespace RingToneMaker.ViewModels
                   {
                       _audioSampleCount[i] = GetInt32(_dataBuffer, BoxOffset + 8 + sttsoffsetsize);
                       _audioSampleDelta[i] = GetInt32(_dataBuffer, BoxOffset + 12 + sttsoffsetsize);
-                      temp += _audioSampleCount[i];
+                      sampleCount += _audioSampleCount[i];
                       sttsoffsetsize += 8;
                   }
 
                   // Capping the total by a quarter of the buffer length bounds the allocations
                   // below. It also rejects totals that wrapped negative.
-                  if (temp < 0 || temp > _dataBuffer.Length / 4)
+                  if (sampleCount < 0 || sampleCount > _dataBuffer.Length / 4)
                   {
                       return false;
                   }
 
-                  _totalAudioSamples = temp;
+                  _totalAudioSamples = sampleCount;
 
                     _audioFramesTimestampTable = new int[_totalAudioSamples];
 
-                    temp = 0;
+                    sampleCount = 0;
 
                   for (i = 0; i < temp_entryCount; i++)
                   {
@@ -717,7 +717,7 @@ namespace RingToneMaker.ViewModels
                           audioFrameTimestamp = audioFrameTimestamp + _audioSampleDelta[i];
                           // The table holds each sample's end time as a running sum. For example,
                           // with delta 1024 it holds 1024, 2048, 3072 and so on.
-                          _audioFramesTimestampTable[temp++] = audioFrameTimestamp; // 1024, 2048, 3072, 4096, 5120, 6144...
+                          _audioFramesTimestampTable[sampleCount++] = audioFrameTimestamp; // 1024, 2048, 3072, 4096, 5120, 6144...
                       }
                   }
 
