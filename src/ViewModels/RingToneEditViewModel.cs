@@ -738,7 +738,7 @@ namespace RingToneMaker.ViewModels
                 _firstChunkAudio = new int[temp_entryCount];
                 _samplesPerChunkAudio = new int[temp_entryCount];
 
-                int temp_tatalsamples = 0;
+                int mappedSamples = 0;
 
                 // Each stsc entry is 12 bytes: first chunk, samples per chunk, description index.
                 // The index is skipped by the += 8.
@@ -770,13 +770,13 @@ namespace RingToneMaker.ViewModels
                         for (int j = 0; j < (_firstChunkAudio[k + 1] - _firstChunkAudio[k]); j++)
                         {
                             _audioSampleToChunk[sttsoffsetsize++] = _samplesPerChunkAudio[k];
-                            temp_tatalsamples += _samplesPerChunkAudio[k];
+                            mappedSamples += _samplesPerChunkAudio[k];
                         }
                     }
                     else
                     {
                         _audioSampleToChunk[sttsoffsetsize++] = _samplesPerChunkAudio[k];
-                        temp_tatalsamples += _samplesPerChunkAudio[k];
+                        mappedSamples += _samplesPerChunkAudio[k];
                     }
                 }
                
@@ -784,9 +784,9 @@ namespace RingToneMaker.ViewModels
                 // When the expanded chunks hold fewer samples than stts reports, chunks with the
                 // last run's count are added. For example, 40 total, 25 mapped and 5 per chunk add
                 // 3 chunks.
-                if (temp_tatalsamples < _totalAudioSamples)
+                if (mappedSamples < _totalAudioSamples)
                 {
-                    int newEntries = (_totalAudioSamples - temp_tatalsamples) / _samplesPerChunkAudio[temp_entryCount - 1];
+                    int newEntries = (_totalAudioSamples - mappedSamples) / _samplesPerChunkAudio[temp_entryCount - 1];
                     temp_entryCount = _firstChunkAudio[temp_entryCount - 1] + newEntries;
 
                     _firstChunkAudio = new int[temp_entryCount];
