@@ -862,16 +862,16 @@ namespace RingToneMaker.ViewModels
                     locateBox(ref BoxOffset, "ctts");
                     _oldSTBLAudioSize += GetUInt32(_dataBuffer, BoxOffset - 4);
 
-                    int temp_entryCount1 = GetInt32(_dataBuffer, BoxOffset + 8);
+                    int cttsEntryCount = GetInt32(_dataBuffer, BoxOffset + 8);
 
-                    if (!TableFits(BoxOffset + 12, temp_entryCount1, 8))
+                    if (!TableFits(BoxOffset + 12, cttsEntryCount, 8))
                     {
                         return false;
                     }
-                    _audioSampleCompositionTime = new int[temp_entryCount1];
-                    _audioSampleCompositionSample = new int[temp_entryCount1];
+                    _audioSampleCompositionTime = new int[cttsEntryCount];
+                    _audioSampleCompositionSample = new int[cttsEntryCount];
 
-                    for (int k = 0; k < temp_entryCount1; k++)
+                    for (int k = 0; k < cttsEntryCount; k++)
                     {
                         _audioSampleCompositionSample[k] = (int)GetUInt32(_dataBuffer, BoxOffset + 12 + sttsoffsetsize);
                         _audioSampleCompositionTime[k] = (int)GetUInt32(_dataBuffer, BoxOffset + 12 + sttsoffsetsize + 4);
