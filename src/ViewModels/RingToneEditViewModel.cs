@@ -1099,7 +1099,7 @@ namespace RingToneMaker.ViewModels
 
                 //resample audio chunk
                 int p = 0;
-                int sz_cnt = tempAudioSampleNo + _samplesRemovedInChunkAudioStart;
+                int chunkFirstSample = tempAudioSampleNo + _samplesRemovedInChunkAudioStart;
 
                 int m = 0;
                 int x = 0;
@@ -1111,14 +1111,14 @@ namespace RingToneMaker.ViewModels
                 // these.
                 for (temp = 0; temp < remainingSamplechunk; temp++)
                 {
-                    _newAudioSampleSize[m++] = _audioSampleSize[sz_cnt + temp];
+                    _newAudioSampleSize[m++] = _audioSampleSize[chunkFirstSample + temp];
                     _offsetAudioStream[p++] = newOffsetStart;
-                    newOffsetStart += (UInt32)_audioSampleSize[sz_cnt + temp]; //old chunks
+                    newOffsetStart += (UInt32)_audioSampleSize[chunkFirstSample + temp]; //old chunks
                 }
 
                 _newFirstChunkAudio[q++] = start++;
                 _newSamplesPerChunkAudio[x++] = remainingSamplechunk;
-                sz_cnt = tempAudioSampleNo + _samplesRemovedInChunkAudioStart + remainingSamplechunk;
+                chunkFirstSample = tempAudioSampleNo + _samplesRemovedInChunkAudioStart + remainingSamplechunk;
 
                 for (int k = 0; k < (_whichChunkAudioStop - _whichChunkAudioStart - 1); k++)
                 {
@@ -1130,12 +1130,12 @@ namespace RingToneMaker.ViewModels
 
                     for (temp = 0; temp < _audioSampleToChunk[_whichChunkAudioStart + 1 + k]; temp++)
                     {
-                        _newAudioSampleSize[m++] = _audioSampleSize[sz_cnt + temp];
+                        _newAudioSampleSize[m++] = _audioSampleSize[chunkFirstSample + temp];
                         _offsetAudioStream[p++] = newOffsetStart;
-                        newOffsetStart += (UInt32)_audioSampleSize[sz_cnt + temp]; //old chunks
+                        newOffsetStart += (UInt32)_audioSampleSize[chunkFirstSample + temp]; //old chunks
                     }
 
-                    sz_cnt += temp;
+                    chunkFirstSample += temp;
                 }
 
                 if (q < _newFirstChunkAudio.Length) //for last chunk
@@ -1147,9 +1147,9 @@ namespace RingToneMaker.ViewModels
 
                 for (temp = 0; temp < _samplesRetainedInChunkAudioStop; temp++)
                 {
-                    _newAudioSampleSize[m++] = _audioSampleSize[sz_cnt + temp];
+                    _newAudioSampleSize[m++] = _audioSampleSize[chunkFirstSample + temp];
                     _offsetAudioStream[p++] = newOffsetStart;
-                    newOffsetStart += (UInt32)_audioSampleSize[sz_cnt + temp];
+                    newOffsetStart += (UInt32)_audioSampleSize[chunkFirstSample + temp];
                 }
 
                 if (x < _newSamplesPerChunkAudio.Length) //for last chunk
