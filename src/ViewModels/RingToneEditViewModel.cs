@@ -1091,10 +1091,10 @@ namespace RingToneMaker.ViewModels
 
                 newOffsetstop += newOffsetStartsz;
 
-                int tempsumsize1 = 0;
+                int keptFirstChunkSize = 0;
                 for (temp = 0; temp < remainingSamplechunk; temp++)
                 {
-                    tempsumsize1 += _audioSampleSize[tempAudioSampleNo + _samplesRemovedInChunkAudioStart + temp];
+                    keptFirstChunkSize += _audioSampleSize[tempAudioSampleNo + _samplesRemovedInChunkAudioStart + temp];
                 }
 
                 //resample audio chunk
