@@ -901,20 +901,20 @@ namespace RingToneMaker.ViewModels
 
                 //find which chunk is the first_sample for the edit window in 
                 int tempAudioSampleNo = 0;
-                int temp; 
+                int i; 
 
-                for (temp = 0; temp < _audioSampleToChunk.Length; temp++)
+                for (i = 0; i < _audioSampleToChunk.Length; i++)
                 {
-                    tempAudioSampleNo += _audioSampleToChunk[temp];
+                    tempAudioSampleNo += _audioSampleToChunk[i];
 
                     if (tempAudioSampleNo >= trimmedAudioSampleStart)
                     {
-                        _whichChunkAudioStart = temp;
+                        _whichChunkAudioStart = i;
                         // Sample numbers are 1-based. This finds the first chunk whose cumulative
                         // count reaches the start sample and its position in that chunk. For
                         // example, with 10 samples per chunk and start 25, that is chunk index 2,
                         // position 5.
-                        _samplesRemovedInChunkAudioStart = trimmedAudioSampleStart - (tempAudioSampleNo - _audioSampleToChunk[temp]);
+                        _samplesRemovedInChunkAudioStart = trimmedAudioSampleStart - (tempAudioSampleNo - _audioSampleToChunk[i]);
                         break;
                     }
                 }
@@ -926,16 +926,16 @@ namespace RingToneMaker.ViewModels
                 //find which chunk is the trimmedAudioSampleStop for the edit window out 
                 tempAudioSampleNo = 0;
 
-                for (temp = 0; temp < _audioSampleToChunk.Length; temp++)
+                for (i = 0; i < _audioSampleToChunk.Length; i++)
                 {
-                    tempAudioSampleNo += _audioSampleToChunk[temp];
+                    tempAudioSampleNo += _audioSampleToChunk[i];
 
                     if (tempAudioSampleNo >= trimmedAudioSampleStop)
                     {
-                        _whichChunkAudioStop = temp;
+                        _whichChunkAudioStop = i;
                         // For example, with 10 per chunk and stop 47, that is chunk index 4, with
                         // 7 samples retained.
-                        _samplesRetainedInChunkAudioStop = trimmedAudioSampleStop - (tempAudioSampleNo - _audioSampleToChunk[temp]);
+                        _samplesRetainedInChunkAudioStop = trimmedAudioSampleStop - (tempAudioSampleNo - _audioSampleToChunk[i]);
                         break;
                     }
                 }
@@ -947,16 +947,16 @@ namespace RingToneMaker.ViewModels
                 tempAudioSampleNo = 0;
                 remainingSamplechunk = 0;
 
-                for (temp = 0; temp < _whichChunkAudioStart; temp++)
+                for (i = 0; i < _whichChunkAudioStart; i++)
                 {
-                    tempAudioSampleNo += _audioSampleToChunk[temp];
+                    tempAudioSampleNo += _audioSampleToChunk[i];
                 }
 
                 remainingSamplechunk = _audioSampleToChunk[_whichChunkAudioStart] - _samplesRemovedInChunkAudioStart;
 
-                for (temp = 0; temp < _samplesRemovedInChunkAudioStart; temp++)
+                for (i = 0; i < _samplesRemovedInChunkAudioStart; i++)
                 {
-                    newOffsetStartsz += (UInt32)_audioSampleSize[tempAudioSampleNo + temp];
+                    newOffsetStartsz += (UInt32)_audioSampleSize[tempAudioSampleNo + i];
                 }
 
                 if (remainingSamplechunk > 0)
@@ -1077,24 +1077,24 @@ namespace RingToneMaker.ViewModels
                 newOffsetStartsz = 0;
                 int stopChunkSampleNo = 0;
 
-                for (temp = 0; temp < _whichChunkAudioStop; temp++)
+                for (i = 0; i < _whichChunkAudioStop; i++)
                 {
-                    stopChunkSampleNo += _audioSampleToChunk[temp];
+                    stopChunkSampleNo += _audioSampleToChunk[i];
                 }
 
                
-                for (temp = 0; temp < _samplesRetainedInChunkAudioStop-1; temp++)
+                for (i = 0; i < _samplesRetainedInChunkAudioStop-1; i++)
                 {
-                    newOffsetStartsz += (UInt32)_audioSampleSize[stopChunkSampleNo + temp];
+                    newOffsetStartsz += (UInt32)_audioSampleSize[stopChunkSampleNo + i];
                 }
                
 
                 newOffsetstop += newOffsetStartsz;
 
                 int keptFirstChunkSize = 0;
-                for (temp = 0; temp < remainingSamplechunk; temp++)
+                for (i = 0; i < remainingSamplechunk; i++)
                 {
-                    keptFirstChunkSize += _audioSampleSize[tempAudioSampleNo + _samplesRemovedInChunkAudioStart + temp];
+                    keptFirstChunkSize += _audioSampleSize[tempAudioSampleNo + _samplesRemovedInChunkAudioStart + i];
                 }
 
                 //resample audio chunk
@@ -1109,11 +1109,11 @@ namespace RingToneMaker.ViewModels
                 // For every kept sample, _newAudioSampleSize and _offsetAudioStream get the size
                 // and source byte offset in output order. The save methods read the audio from
                 // these.
-                for (temp = 0; temp < remainingSamplechunk; temp++)
+                for (i = 0; i < remainingSamplechunk; i++)
                 {
-                    _newAudioSampleSize[m++] = _audioSampleSize[chunkFirstSample + temp];
+                    _newAudioSampleSize[m++] = _audioSampleSize[chunkFirstSample + i];
                     _offsetAudioStream[p++] = newOffsetStart;
-                    newOffsetStart += (UInt32)_audioSampleSize[chunkFirstSample + temp]; //old chunks
+                    newOffsetStart += (UInt32)_audioSampleSize[chunkFirstSample + i]; //old chunks
                 }
 
                 _newFirstChunkAudio[q++] = start++;
@@ -1128,14 +1128,14 @@ namespace RingToneMaker.ViewModels
                     _newFirstChunkAudio[q++] = start++;
                     _newSamplesPerChunkAudio[x++] = _audioSampleToChunk[_whichChunkAudioStart + 1 + k];
 
-                    for (temp = 0; temp < _audioSampleToChunk[_whichChunkAudioStart + 1 + k]; temp++)
+                    for (i = 0; i < _audioSampleToChunk[_whichChunkAudioStart + 1 + k]; i++)
                     {
-                        _newAudioSampleSize[m++] = _audioSampleSize[chunkFirstSample + temp];
+                        _newAudioSampleSize[m++] = _audioSampleSize[chunkFirstSample + i];
                         _offsetAudioStream[p++] = newOffsetStart;
-                        newOffsetStart += (UInt32)_audioSampleSize[chunkFirstSample + temp]; //old chunks
+                        newOffsetStart += (UInt32)_audioSampleSize[chunkFirstSample + i]; //old chunks
                     }
 
-                    chunkFirstSample += temp;
+                    chunkFirstSample += i;
                 }
 
                 if (q < _newFirstChunkAudio.Length) //for last chunk
@@ -1145,11 +1145,11 @@ namespace RingToneMaker.ViewModels
 
                 newOffsetStart = _audioChunkOffset[_whichChunkAudioStop];
 
-                for (temp = 0; temp < _samplesRetainedInChunkAudioStop; temp++)
+                for (i = 0; i < _samplesRetainedInChunkAudioStop; i++)
                 {
-                    _newAudioSampleSize[m++] = _audioSampleSize[chunkFirstSample + temp];
+                    _newAudioSampleSize[m++] = _audioSampleSize[chunkFirstSample + i];
                     _offsetAudioStream[p++] = newOffsetStart;
-                    newOffsetStart += (UInt32)_audioSampleSize[chunkFirstSample + temp];
+                    newOffsetStart += (UInt32)_audioSampleSize[chunkFirstSample + i];
                 }
 
                 if (x < _newSamplesPerChunkAudio.Length) //for last chunk
