@@ -1253,19 +1253,19 @@ namespace RingToneMaker.ViewModels
                     }
                 }
 
-                int temp = 0;
+                int keptFirstChunkSize = 0;
 
                 int i;
                 // Sample numbers are 1-based, hence the -1. The sum is the byte length of the
                 // samples kept from the first chunk.
                 for (i = trimmedAudioSampleStart - 1; i < trimmedAudioSampleStart + remainingSamplechunk - 1; i++)
                 {
-                    temp += _audioSampleSize[i];
+                    keptFirstChunkSize += _audioSampleSize[i];
                 }
 
                 // Writing index 1 assumes the cut spans at least two chunks. With one chunk the
                 // write throws and the method returns false.
-                _newAudioChunkOffset[1] = (UInt64)temp + _newAudioChunkOffset[0];
+                _newAudioChunkOffset[1] = (UInt64)keptFirstChunkSize + _newAudioChunkOffset[0];
 
                 int start = 2;
 
