@@ -1318,7 +1318,7 @@ namespace RingToneMaker.ViewModels
                 count = tempOffset;
                 destOffset = tempOffset;
 
-                uint temp = 0;
+                uint durationOffset = 0;
 
                 // This walks the old moov byte by byte and copies each byte to the new box. At
                 // each position it checks for box names whose header fields must change.
@@ -1330,7 +1330,7 @@ namespace RingToneMaker.ViewModels
                         // creation and modification times, timescale). It is patched in
                         // _dataBuffer ahead of count, so the byte copy below carries the new value
                         // over.
-                        temp = count + 20;
+                        durationOffset = count + 20;
 
                         if (RingtoneExt == ".m4r")
                         {
@@ -1338,11 +1338,11 @@ namespace RingToneMaker.ViewModels
                             // multiplying first so no fraction of a second is lost. For example,
                             // 479,232 × 90000 / 48000 = 898,560.
                             _newDurationM4r = (UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio;
-                            InsertUInt32(_dataBuffer, (UInt32)_newDurationM4r, ref temp);
+                            InsertUInt32(_dataBuffer, (UInt32)_newDurationM4r, ref durationOffset);
                         }
                         else
                         {
-                            InsertUInt32(_dataBuffer, (UInt32)((UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio), ref temp);
+                            InsertUInt32(_dataBuffer, (UInt32)((UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio), ref durationOffset);
                         }
                     }
 
@@ -1361,16 +1361,16 @@ namespace RingToneMaker.ViewModels
                     {
                         // tkhd duration lies 24 bytes past the type field, after the track id and
                         // a reserved word.
-                        temp = count + 24;
+                        durationOffset = count + 24;
 
                         if (RingtoneExt == ".m4r")
                         {
                             _newDurationM4r = (UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio;
-                            InsertUInt32(_dataBuffer, (UInt32)_newDurationM4r, ref temp);
+                            InsertUInt32(_dataBuffer, (UInt32)_newDurationM4r, ref durationOffset);
                         }
                         else
                         {
-                            InsertUInt32(_dataBuffer, (UInt32)((UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio), ref temp);
+                            InsertUInt32(_dataBuffer, (UInt32)((UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio), ref durationOffset);
                         }
                     }
 
@@ -1384,10 +1384,10 @@ namespace RingToneMaker.ViewModels
 
                     if (fourccMatch(count, "mdhd"))
                     {
-                        temp = count + 20;
+                        durationOffset = count + 20;
                         // The media header duration is written in the media timescale, as summed
                         // in BuildNewAudioSampleTable.
-                        InsertUInt32(_dataBuffer, _newAudioDuration, ref temp);
+                        InsertUInt32(_dataBuffer, _newAudioDuration, ref durationOffset);
                     }
 
                     if (fourccMatch(count, "minf"))
