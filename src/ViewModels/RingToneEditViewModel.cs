@@ -1732,15 +1732,15 @@ namespace RingToneMaker.ViewModels
             trimmedAudioSampleStart = 0;
             trimmedAudioSampleStop = 0;
 
-            double kam1 = 0;
-            double kam2 = 0;
+            double startSampleMs = 0;
+            double stopSampleMs = 0;
 
             // The start is the first sample whose end time reaches start × 1000 ms, moved back by
             // one sample and held at 1 or more. For example, with timescale 44100 and delta 1024
             // (about 23.2 ms) and start 10 s, sample 430 is chosen.
-            while (kam1 < start * 1000)
+            while (startSampleMs < start * 1000)
             {
-                kam1 = ((1000.0 * _audioFramesTimestampTable[trimmedAudioSampleStart]) / _timescaleAudio);
+                startSampleMs = ((1000.0 * _audioFramesTimestampTable[trimmedAudioSampleStart]) / _timescaleAudio);
                 trimmedAudioSampleStart++;
             }
 
@@ -1753,7 +1753,7 @@ namespace RingToneMaker.ViewModels
                 trimmedAudioSampleStart = 1;
             }
 
-            while (kam2 < end * 1000)
+            while (stopSampleMs < end * 1000)
             {
                 // The stop scan also ends at the last sample or at a zero entry, so an end past
                 // the track is clamped.
@@ -1762,7 +1762,7 @@ namespace RingToneMaker.ViewModels
                     break;
                 }
 
-                kam2 = ((1000.0 * _audioFramesTimestampTable[trimmedAudioSampleStop]) / _timescaleAudio);
+                stopSampleMs = ((1000.0 * _audioFramesTimestampTable[trimmedAudioSampleStop]) / _timescaleAudio);
                 trimmedAudioSampleStop++;
             }
 
