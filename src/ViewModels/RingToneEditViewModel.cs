@@ -1835,7 +1835,7 @@ namespace RingToneMaker.ViewModels
 
                         for (int j = 0; j < _newAudioChunkOffset.Length; j++)
                         {
-                            Int64 nwsz = 0;
+                            Int64 chunkSize = 0;
 
                             // The body runs once per chunk. It seeks to the source offset of the
                             // chunk's first kept sample and reads the chunk's total size in one
@@ -1844,14 +1844,14 @@ namespace RingToneMaker.ViewModels
                             {
                                 for (int h = 0; h < _newSamplesPerChunkAudio[j]; h++)
                                 {
-                                    nwsz += _newAudioSampleSize[g];
+                                    chunkSize += _newAudioSampleSize[g];
                                     g++;
                                 }
                                 
                                 break;
                             }
 
-                            MDATBuffer = br.ReadBytes((int)nwsz);
+                            MDATBuffer = br.ReadBytes((int)chunkSize);
                             // write input buffer to output stream                           
                             outputStream.Write(MDATBuffer, 0, MDATBuffer.Length);
                         }
@@ -1918,19 +1918,19 @@ namespace RingToneMaker.ViewModels
 
                         for (int j = 0; j < _newAudioChunkOffset.Length; j++)
                         {
-                            Int64 nwsz = 0;
+                            Int64 chunkSize = 0;
 
                             for (br.BaseStream.Seek((long)_offsetAudioStream[g], SeekOrigin.Begin); br.BaseStream.Position < (long)_offsetAudioStream[g] + 1; )
                             {
                                 for (int h = 0; h < _newSamplesPerChunkAudio[j]; h++)
                                 {
-                                    nwsz += _newAudioSampleSize[g];
+                                    chunkSize += _newAudioSampleSize[g];
                                     g++;
                                 }                                   
                                 break;
                             }
 
-                            MDATBuffer = br.ReadBytes((int)nwsz);
+                            MDATBuffer = br.ReadBytes((int)chunkSize);
                             // write input buffer to output stream                           
                             outputStream.Write(MDATBuffer, 0, MDATBuffer.Length);
                         }
