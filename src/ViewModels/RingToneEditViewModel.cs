@@ -1831,7 +1831,7 @@ namespace RingToneMaker.ViewModels
                     using (BinaryReader br = new BinaryReader(FileStreamM4r))
                     {
                         // copy audio stream
-                        int g = 0;
+                        int sampleIndex = 0;
 
                         for (int j = 0; j < _newAudioChunkOffset.Length; j++)
                         {
@@ -1840,12 +1840,12 @@ namespace RingToneMaker.ViewModels
                             // The body runs once per chunk. It seeks to the source offset of the
                             // chunk's first kept sample and reads the chunk's total size in one
                             // go, so the samples of a chunk must be contiguous in the source.
-                            for (br.BaseStream.Seek((long)_offsetAudioStream[g], SeekOrigin.Begin); br.BaseStream.Position < (long)_offsetAudioStream[g] + 1; )
+                            for (br.BaseStream.Seek((long)_offsetAudioStream[sampleIndex], SeekOrigin.Begin); br.BaseStream.Position < (long)_offsetAudioStream[sampleIndex] + 1; )
                             {
                                 for (int h = 0; h < _newSamplesPerChunkAudio[j]; h++)
                                 {
-                                    chunkSize += _newAudioSampleSize[g];
-                                    g++;
+                                    chunkSize += _newAudioSampleSize[sampleIndex];
+                                    sampleIndex++;
                                 }
                                 
                                 break;
@@ -1914,18 +1914,18 @@ namespace RingToneMaker.ViewModels
                     using (BinaryReader br = new BinaryReader(FileStreamM4A))
                     {
                         // copy audio stream
-                        int g = 0;
+                        int sampleIndex = 0;
 
                         for (int j = 0; j < _newAudioChunkOffset.Length; j++)
                         {
                             Int64 chunkSize = 0;
 
-                            for (br.BaseStream.Seek((long)_offsetAudioStream[g], SeekOrigin.Begin); br.BaseStream.Position < (long)_offsetAudioStream[g] + 1; )
+                            for (br.BaseStream.Seek((long)_offsetAudioStream[sampleIndex], SeekOrigin.Begin); br.BaseStream.Position < (long)_offsetAudioStream[sampleIndex] + 1; )
                             {
                                 for (int h = 0; h < _newSamplesPerChunkAudio[j]; h++)
                                 {
-                                    chunkSize += _newAudioSampleSize[g];
-                                    g++;
+                                    chunkSize += _newAudioSampleSize[sampleIndex];
+                                    sampleIndex++;
                                 }                                   
                                 break;
                             }
