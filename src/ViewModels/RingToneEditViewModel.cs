@@ -1889,7 +1889,7 @@ namespace RingToneMaker.ViewModels
                     outputStream.Write(_newInitDataBuffer, 0, _newInitDataBuffer.Length);
 
                     //write moov box
-                    outputStream.Seek((long)_sizeFTYP, SeekOrigin.Begin);
+                    outputStream.Seek(_sizeFTYP, SeekOrigin.Begin);
                     outputStream.Write(_newMOOVBox, 0, _newMOOVBox.Length);
 
                     // write free buffer
@@ -2701,7 +2701,7 @@ namespace RingToneMaker.ViewModels
                             return false;
                         }
 
-                        input.BaseStream.Seek((long)_sizeFTYP, SeekOrigin.Begin);
+                        input.BaseStream.Seek(_sizeFTYP, SeekOrigin.Begin);
 
                         if (RingtoneExt == ".m4r")
                         {
@@ -2749,7 +2749,7 @@ namespace RingToneMaker.ViewModels
                                 return false;
                             }
 
-                            input.BaseStream.Seek((long)_sizeFTYP, SeekOrigin.Begin);
+                            input.BaseStream.Seek(_sizeFTYP, SeekOrigin.Begin);
 
                             _dataBuffer = input.ReadBytes(sttsoffsetsize);
 
