@@ -2593,7 +2593,7 @@ namespace RingToneMaker.ViewModels
                                     br.ReadByte();
                                     // The padding byte becomes the low byte of i + 1. In the other
                                     // packet layout below it is i.
-                                    _dataBuffer = BitConverter.GetBytes((int)i + 1);
+                                    _dataBuffer = BitConverter.GetBytes(i + 1);
                                     outputStream.Write(_dataBuffer, 0, 1);
 
                                     // copy error correction and packet header
@@ -2624,7 +2624,7 @@ namespace RingToneMaker.ViewModels
                                         outputStream.Write(br.ReadBytes(5), 0, 5);
 
                                         // calculate the new padding value
-                                        _dataBuffer = BitConverter.GetBytes((int)i);
+                                        _dataBuffer = BitConverter.GetBytes(i);
                                         outputStream.Write(_dataBuffer, 0, 1);
 
                                         // read old padding values, we don't need them
