@@ -2351,7 +2351,7 @@ namespace RingToneMaker.ViewModels
         {
             UInt64 _sizeMDAT = 0;
             UInt64 _MDATDataLen = 0;
-            int x = 0;
+            int packetCount = 0;
 
             //Initialize file timestamps for WMA
             _dataBuffer = new byte[40];
@@ -2392,13 +2392,13 @@ namespace RingToneMaker.ViewModels
 
                                 //get the current packet size from packet header
                                 _dataBuffer = br.ReadBytes(4);
-                                x = BitConverter.ToInt32(_dataBuffer, 0);
+                                packetCount = BitConverter.ToInt32(_dataBuffer, 0);
                                 // Packet size is the data object's payload (size minus its 50-byte
                                 // header) divided by the packet count just read. For example,
                                 // 597,650 bytes over 100 packets gives 5976 bytes per packet.
                                 // Every offset computed below assumes that all packets have this
                                 // one size.
-                                _MDATDataLen = (_sizeMDAT - 50) / (UInt64)x;
+                                _MDATDataLen = (_sizeMDAT - 50) / (UInt64)packetCount;
                             }
 
                             // calculate new data len with the packet index values and current packet size
@@ -2454,9 +2454,9 @@ namespace RingToneMaker.ViewModels
 
                                     // get the file packet size
                                     _dataBuffer = br.ReadBytes(4);
-                                    // x now holds the low word of the original packet count. The
+                                    // packetCount now holds the low word of the original packet count. The
                                     // scan loop below stops after that many packets.
-                                    x = BitConverter.ToInt32(_dataBuffer, 0);
+                                    packetCount = BitConverter.ToInt32(_dataBuffer, 0);
 
                                     // caluclation start packet and end packet size
                                     _dataBuffer = BitConverter.GetBytes(_wmaEndPkt - _wmaStartPkt + 1);
@@ -2533,7 +2533,7 @@ namespace RingToneMaker.ViewModels
                             // audio WMA frame has 162 frames, with the next byte indicating padding value
                             for (int j = 0; j < 162; j++)
                             {
-                                if (j == x)
+                                if (j == packetCount)
                                 {                             
                                     break;
                                 }
