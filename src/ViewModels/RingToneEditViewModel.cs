@@ -2350,7 +2350,7 @@ namespace RingToneMaker.ViewModels
         public bool SplitWMA(string inputFilename, string outputFilename, int start, int end)
         {
             UInt64 _sizeMDAT = 0;
-            UInt64 _MDATDataLen = 0;
+            UInt64 packetSize = 0;
             int packetCount = 0;
 
             //Initialize file timestamps for WMA
@@ -2398,12 +2398,12 @@ namespace RingToneMaker.ViewModels
                                 // 597,650 bytes over 100 packets gives 5976 bytes per packet.
                                 // Every offset computed below assumes that all packets have this
                                 // one size.
-                                _MDATDataLen = (_sizeMDAT - 50) / (UInt64)packetCount;
+                                packetSize = (_sizeMDAT - 50) / (UInt64)packetCount;
                             }
 
                             // calculate new data len with the packet index values and current packet size
 
-                            _wmaDataSizeNew = (UInt64)(_wmaEndPkt - _wmaStartPkt + 1) * _MDATDataLen;
+                            _wmaDataSizeNew = (UInt64)(_wmaEndPkt - _wmaStartPkt + 1) * packetSize;
 
                             //seek to the start of the outputStream stream
                             inputStream.Seek(0, SeekOrigin.Begin);
@@ -2524,8 +2524,8 @@ namespace RingToneMaker.ViewModels
                             outputStream.Write(br.ReadBytes(6), 0, 6);
 
                             // calculate the position of start and end packet in input stream - for later use in the loop
-                            UInt64 startPkt = _wmaHeaderSize + 50 + ((UInt64)_wmaStartPkt) * _MDATDataLen;
-                            UInt64 endPkt = _wmaHeaderSize + 50 + ((UInt64)_wmaEndPkt + 1) * _MDATDataLen;
+                            UInt64 startPkt = _wmaHeaderSize + 50 + ((UInt64)_wmaStartPkt) * packetSize;
+                            UInt64 endPkt = _wmaHeaderSize + 50 + ((UInt64)_wmaEndPkt + 1) * packetSize;
                             //go to the start of the data object
                             inputStream.Seek((long)_wmaHeaderSize + 50, SeekOrigin.Begin);
 
@@ -2540,8 +2540,8 @@ namespace RingToneMaker.ViewModels
 
                                 // Packets of 5976 bytes keep their presentation time at byte 23 as
                                 // 4 bytes. Every other size is read with a 2-byte time at byte 24
-                                // and skips _MDATDataLen - 26 bytes.
-                                if (_MDATDataLen == 5976)
+                                // and skips packetSize - 26 bytes.
+                                if (packetSize == 5976)
                                 {
                                     // read leftallign, presentationTime
                                     br.ReadBytes(23);
@@ -2560,8 +2560,8 @@ namespace RingToneMaker.ViewModels
                                         _dataBuffer = br.ReadBytes(2);
                                         _presentationTime[j] = (UInt32)BitConverter.ToInt16(_dataBuffer, 0);
 
-                                        // skip the frame: fixed size of _MDATDataLen
-                                        br.ReadBytes((int)_MDATDataLen - 26);
+                                        // skip the frame: fixed size of packetSize
+                                        br.ReadBytes((int)packetSize - 26);
                                     }
                                     catch (Exception)
                                     {
@@ -2576,7 +2576,7 @@ namespace RingToneMaker.ViewModels
                             // write the packet frames
                             for (int i = 0; i < _wmaEndPkt - _wmaStartPkt + 1; i++)
                             {
-                                if (_MDATDataLen == 5976)
+                                if (packetSize == 5976)
                                 {
                                     // copy left align
                                     outputStream.Write(br.ReadBytes(6), 0, 6);
@@ -2640,7 +2640,7 @@ namespace RingToneMaker.ViewModels
 
                                         // copy audio payload as is until compressed bytes
                                         br.ReadBytes(2);
-                                        outputStream.Write(br.ReadBytes((int)_MDATDataLen - 26), 0, (int)_MDATDataLen - 26);
+                                        outputStream.Write(br.ReadBytes((int)packetSize - 26), 0, (int)packetSize - 26);
                                     }
                                     catch (Exception)
                                     {
