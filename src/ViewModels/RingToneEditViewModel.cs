@@ -2349,7 +2349,7 @@ namespace RingToneMaker.ViewModels
         /// <returns>Success operation status</returns>
         public bool SplitWMA(string inputFilename, string outputFilename, int start, int end)
         {
-            UInt64 _sizeMDAT = 0;
+            UInt64 dataObjectSize = 0;
             UInt64 packetSize = 0;
             int packetCount = 0;
 
@@ -2385,7 +2385,7 @@ namespace RingToneMaker.ViewModels
                             {
                                 // get size of data object
                                 _dataBuffer = br.ReadBytes(4);
-                                _sizeMDAT = (UInt64)BitConverter.ToInt32(_dataBuffer, 0);
+                                dataObjectSize = (UInt64)BitConverter.ToInt32(_dataBuffer, 0);
 
                                 // pakcet count + data Id + sizeof DataObject + reserved
                                 _dataBuffer = br.ReadBytes(20);
@@ -2398,7 +2398,7 @@ namespace RingToneMaker.ViewModels
                                 // 597,650 bytes over 100 packets gives 5976 bytes per packet.
                                 // Every offset computed below assumes that all packets have this
                                 // one size.
-                                packetSize = (_sizeMDAT - 50) / (UInt64)packetCount;
+                                packetSize = (dataObjectSize - 50) / (UInt64)packetCount;
                             }
 
                             // calculate new data len with the packet index values and current packet size
