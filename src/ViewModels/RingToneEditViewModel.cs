@@ -2660,7 +2660,7 @@ namespace RingToneMaker.ViewModels
 
         public bool SplitM4A_M4R(string inputFilename, string outputFilename, int start, int end)
         {
-            int sttsoffsetsize = 0;
+            int moovSize = 0;
 
             using (IsolatedStorageFile appStorage = IsolatedStorageFile.GetUserStoreForApplication())
             {
@@ -2720,12 +2720,12 @@ namespace RingToneMaker.ViewModels
                             input.BaseStream.Seek(_sizeFTYP + (long)_sizeMDAT, SeekOrigin.Begin);
 
                             byte[] moovBuffer = input.ReadBytes(4);
-                            sttsoffsetsize = GetInt32(moovBuffer, 0);
+                            moovSize = GetInt32(moovBuffer, 0);
 
                             // A moov size below 8 cannot hold its own header, and one past the
                             // file end cannot be read in full. A negative size from GetInt32 also
                             // fails here.
-                            if (sttsoffsetsize < 8 || sttsoffsetsize > input.BaseStream.Length - (_sizeFTYP + (long)_sizeMDAT))
+                            if (moovSize < 8 || moovSize > input.BaseStream.Length - (_sizeFTYP + (long)_sizeMDAT))
                             {
                                 return false;
                             }
@@ -2735,42 +2735,42 @@ namespace RingToneMaker.ViewModels
 
                             // _dataBuffer holds the whole moov including its 8-byte header. All
                             // box offsets used by the parser are relative to it.
-                            _dataBuffer = input.ReadBytes(sttsoffsetsize);
+                            _dataBuffer = input.ReadBytes(moovSize);
                         }
                         else
                         {
                             // M4A input is expected in the layout ftyp, moov, free, optional
                             // second free, mdat.
                             byte[] moovBuffer1 = input.ReadBytes(4);
-                            sttsoffsetsize = GetInt32(moovBuffer1, 0);
+                            moovSize = GetInt32(moovBuffer1, 0);
 
-                            if (sttsoffsetsize < 8 || sttsoffsetsize > input.BaseStream.Length - _sizeFTYP)
+                            if (moovSize < 8 || moovSize > input.BaseStream.Length - _sizeFTYP)
                             {
                                 return false;
                             }
 
                             input.BaseStream.Seek(_sizeFTYP, SeekOrigin.Begin);
 
-                            _dataBuffer = input.ReadBytes(sttsoffsetsize);
+                            _dataBuffer = input.ReadBytes(moovSize);
 
                             // moov box is followed by free box
-                            input.BaseStream.Seek(sttsoffsetsize + _sizeFTYP, SeekOrigin.Begin);
+                            input.BaseStream.Seek(moovSize + _sizeFTYP, SeekOrigin.Begin);
                             byte[] freeBuffer = input.ReadBytes(4);
 
                             _sizeFree = GetInt32(freeBuffer, 0);
 
-                            if (_sizeFree < 0 || _sizeFree > input.BaseStream.Length - (sttsoffsetsize + _sizeFTYP))
+                            if (_sizeFree < 0 || _sizeFree > input.BaseStream.Length - (moovSize + _sizeFTYP))
                             {
                                 return false;
                             }
 
                             _FreeBuffer = new byte[_sizeFree];
-                            input.BaseStream.Seek(sttsoffsetsize + _sizeFTYP, SeekOrigin.Begin);
+                            input.BaseStream.Seek(moovSize + _sizeFTYP, SeekOrigin.Begin);
 
                             _FreeBuffer = input.ReadBytes(_sizeFree);
 
                             // check if one more freee box is exists
-                            input.BaseStream.Seek(sttsoffsetsize + _sizeFTYP + _sizeFree, SeekOrigin.Begin);
+                            input.BaseStream.Seek(moovSize + _sizeFTYP + _sizeFree, SeekOrigin.Begin);
 
                             freeBuffer = input.ReadBytes(8);
 
@@ -2780,23 +2780,23 @@ namespace RingToneMaker.ViewModels
                             {
                                 _sizeFree2 = GetInt32(freeBuffer, 0);
 
-                                if (_sizeFree2 < 0 || _sizeFree2 > input.BaseStream.Length - (sttsoffsetsize + _sizeFTYP + _sizeFree))
+                                if (_sizeFree2 < 0 || _sizeFree2 > input.BaseStream.Length - (moovSize + _sizeFTYP + _sizeFree))
                                 {
                                     return false;
                                 }
 
-                                input.BaseStream.Seek(sttsoffsetsize + _sizeFTYP + _sizeFree, SeekOrigin.Begin);
+                                input.BaseStream.Seek(moovSize + _sizeFTYP + _sizeFree, SeekOrigin.Begin);
 
                                 _FreeBuffer2 = new byte[_sizeFree2];
                                 _FreeBuffer2 = input.ReadBytes(_sizeFree2);
 
-                                input.BaseStream.Seek(sttsoffsetsize + _sizeFTYP + _sizeFree + _sizeFree2, SeekOrigin.Begin);
+                                input.BaseStream.Seek(moovSize + _sizeFTYP + _sizeFree + _sizeFree2, SeekOrigin.Begin);
 
                                 _isFreeBuffer2 = true;
                             }
                             else
                             {
-                                input.BaseStream.Seek(sttsoffsetsize + _sizeFTYP + _sizeFree, SeekOrigin.Begin);
+                                input.BaseStream.Seek(moovSize + _sizeFTYP + _sizeFree, SeekOrigin.Begin);
                                 _isFreeBuffer2 = false;
                             }
 
@@ -2817,7 +2817,7 @@ namespace RingToneMaker.ViewModels
 
                             _MDATBuffer = new byte[_sizeMDAT];
 
-                            input.BaseStream.Seek(sttsoffsetsize + _sizeFTYP + _sizeFree, SeekOrigin.Begin);
+                            input.BaseStream.Seek(moovSize + _sizeFTYP + _sizeFree, SeekOrigin.Begin);
                             _MDATBuffer = input.ReadBytes((int)_sizeMDAT);
                         }
 
