@@ -2705,7 +2705,7 @@ namespace RingToneMaker.ViewModels
 
                         if (RingtoneExt == ".m4r")
                         {
-                            byte[] temp = input.ReadBytes(4);
+                            byte[] mdatBuffer = input.ReadBytes(4);
                             byte[] type_byte = input.ReadBytes(4);
 
                             if (((type_byte[0] != 'm') || (type_byte[1] != 'd')) || ((type_byte[2] != 'a') || (type_byte[3] != 't')))
@@ -2715,7 +2715,7 @@ namespace RingToneMaker.ViewModels
 
                             // M4R input is expected in the layout ftyp, mdat, moov, so moov is
                             // found past the mdat size.
-                            _sizeMDAT = GetUInt32(temp, 0);
+                            _sizeMDAT = GetUInt32(mdatBuffer, 0);
                             // moov box is placed after mdat box
                             input.BaseStream.Seek(_sizeFTYP + (long)_sizeMDAT, SeekOrigin.Begin);
 
