@@ -2741,8 +2741,8 @@ namespace RingToneMaker.ViewModels
                         {
                             // M4A input is expected in the layout ftyp, moov, free, optional
                             // second free, mdat.
-                            byte[] moovBuffer1 = input.ReadBytes(4);
-                            moovSize = GetInt32(moovBuffer1, 0);
+                            byte[] moovBuffer = input.ReadBytes(4);
+                            moovSize = GetInt32(moovBuffer, 0);
 
                             if (moovSize < 8 || moovSize > input.BaseStream.Length - _sizeFTYP)
                             {
