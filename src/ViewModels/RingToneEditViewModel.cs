@@ -2869,7 +2869,7 @@ namespace RingToneMaker.ViewModels
         public bool SplitAAC(string inputFilename, string outputFilename, int start, int end)
         {
             long StartBytePos = 0;
-            long EndBytePos = 0;
+            long CutByteLength = 0;
             bool retVal = false;
 
             // The cut is measured in frames at a fixed 43 per second (44100 / 1024 is about 43.07).
@@ -2889,11 +2889,11 @@ namespace RingToneMaker.ViewModels
             }
 
            
-            // EndBytePos is the byte length of the cut, not an end position. It is used as the
+            // CutByteLength is the byte length of the cut, not an end position. It is used as the
             // read count after seeking to StartBytePos.
             for (int i = startFrm; i < endFrm; i++)
             {
-              EndBytePos += _frameLength[i];
+              CutByteLength += _frameLength[i];
             }
 
             using (IsolatedStorageFile appStorage = IsolatedStorageFile.GetUserStoreForApplication())
@@ -2905,7 +2905,7 @@ namespace RingToneMaker.ViewModels
                 {
                     using (BinaryReader input = new BinaryReader(inputStream))
                     {
-                        outputStream.Write(input.ReadBytes((int)EndBytePos), 0, (int)EndBytePos);
+                        outputStream.Write(input.ReadBytes((int)CutByteLength), 0, (int)CutByteLength);
                     }
                 }
 
