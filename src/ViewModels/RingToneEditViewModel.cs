@@ -2946,9 +2946,9 @@ namespace RingToneMaker.ViewModels
                                 string ch2 = Convert.ToString(input.ReadByte(), 2).PadLeft(8, '0');
 
                                 string subStr = "00" + ch1 + ch2.Substring(0, 3);
-                                int temp = Convert.ToInt32(subStr, 2);
+                                int frameLength = Convert.ToInt32(subStr, 2);
 
-                                _frameLength.Add(temp);
+                                _frameLength.Add(frameLength);
                                 cnt++;
                             }
                         }
