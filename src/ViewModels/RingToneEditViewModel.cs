@@ -2924,7 +2924,7 @@ namespace RingToneMaker.ViewModels
         private int AACFrameCount(string inputFilename)
         {
             _frameLength = new List<int>();
-            int cnt = 0;
+            int frameCount = 0;
 
             using (IsolatedStorageFile appStorage = IsolatedStorageFile.GetUserStoreForApplication())
             {
@@ -2949,14 +2949,14 @@ namespace RingToneMaker.ViewModels
                                 int frameLength = Convert.ToInt32(subStr, 2);
 
                                 _frameLength.Add(frameLength);
-                                cnt++;
+                                frameCount++;
                             }
                         }
                     }
                 }
             }
 
-            return cnt;
+            return frameCount;
         }
     }
 }
