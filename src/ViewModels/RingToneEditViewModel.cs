@@ -307,7 +307,7 @@ namespace RingToneMaker.ViewModels
             {
                 // The hint is hidden for good once the stored run count reaches 4. OnClosing never
                 // raises it past 4.
-                if (appSettings.Contains(APP_RUN_TIME_KEY) && (int)appSettings["APP_RUN_TIME"] >= 4) {
+                if (appSettings.Contains(APP_RUN_TIME_KEY) && (int)appSettings[APP_RUN_TIME_KEY] >= 4) {
                     return true;
                 }
                 return flickHintConsumed;
@@ -667,11 +667,10 @@ namespace RingToneMaker.ViewModels
                 int audioFrameTimestamp = 0;
 
                 
-                  uint tempOldSTBlAudioSize = GetUInt32(_dataBuffer, BoxOffset - 4);
                   // _oldSTBLAudioSize sums the sizes of every table that will be replaced: stts,
                   // stsc, stsz, stco, plus ctts for M4R. BuildNewMOOVBox skips exactly this many
                   // bytes.
-                  _oldSTBLAudioSize = tempOldSTBlAudioSize;
+                  _oldSTBLAudioSize = GetUInt32(_dataBuffer, BoxOffset - 4);
 
                   // The entry count follows type and version/flags at +8. Entries start at +12, 8
                   // bytes each.
@@ -686,7 +685,7 @@ namespace RingToneMaker.ViewModels
                   _audioSampleDelta = new int[temp_entryCount];
 
                   uint sttsoffsetsize = 4;
-                  int temp = 0;
+                  int sampleCount = 0;
 
                   int i;
 
@@ -694,22 +693,22 @@ namespace RingToneMaker.ViewModels
                   {
                       _audioSampleCount[i] = GetInt32(_dataBuffer, BoxOffset + 8 + sttsoffsetsize);
                       _audioSampleDelta[i] = GetInt32(_dataBuffer, BoxOffset + 12 + sttsoffsetsize);
-                      temp += _audioSampleCount[i];
+                      sampleCount += _audioSampleCount[i];
                       sttsoffsetsize += 8;
                   }
 
                   // Capping the total by a quarter of the buffer length bounds the allocations
                   // below. It also rejects totals that wrapped negative.
-                  if (temp < 0 || temp > _dataBuffer.Length / 4)
+                  if (sampleCount < 0 || sampleCount > _dataBuffer.Length / 4)
                   {
                       return false;
                   }
 
-                  _totalAudioSamples = temp;
+                  _totalAudioSamples = sampleCount;
 
                     _audioFramesTimestampTable = new int[_totalAudioSamples];
 
-                    temp = 0;
+                    sampleCount = 0;
 
                   for (i = 0; i < temp_entryCount; i++)
                   {
@@ -718,7 +717,7 @@ namespace RingToneMaker.ViewModels
                           audioFrameTimestamp = audioFrameTimestamp + _audioSampleDelta[i];
                           // The table holds each sample's end time as a running sum. For example,
                           // with delta 1024 it holds 1024, 2048, 3072 and so on.
-                          _audioFramesTimestampTable[temp++] = audioFrameTimestamp; // 1024, 2048, 3072, 4096, 5120, 6144...
+                          _audioFramesTimestampTable[sampleCount++] = audioFrameTimestamp; // 1024, 2048, 3072, 4096, 5120, 6144...
                       }
                   }
 
@@ -726,8 +725,7 @@ namespace RingToneMaker.ViewModels
                 BoxOffset = audioMediaHeaderOffset;
                 locateBox(ref BoxOffset, "stsc");
 
-                uint tempOldSTBlAudioSize2 = GetUInt32(_dataBuffer, BoxOffset - 4);
-                _oldSTBLAudioSize += tempOldSTBlAudioSize2;
+                _oldSTBLAudioSize += GetUInt32(_dataBuffer, BoxOffset - 4);
 
                 temp_entryCount = GetInt32(_dataBuffer, BoxOffset + 8);
 
@@ -740,7 +738,7 @@ namespace RingToneMaker.ViewModels
                 _firstChunkAudio = new int[temp_entryCount];
                 _samplesPerChunkAudio = new int[temp_entryCount];
 
-                int temp_tatalsamples = 0;
+                int mappedSamples = 0;
 
                 // Each stsc entry is 12 bytes: first chunk, samples per chunk, description index.
                 // The index is skipped by the += 8.
@@ -772,13 +770,13 @@ namespace RingToneMaker.ViewModels
                         for (int j = 0; j < (_firstChunkAudio[k + 1] - _firstChunkAudio[k]); j++)
                         {
                             _audioSampleToChunk[sttsoffsetsize++] = _samplesPerChunkAudio[k];
-                            temp_tatalsamples += _samplesPerChunkAudio[k];
+                            mappedSamples += _samplesPerChunkAudio[k];
                         }
                     }
                     else
                     {
                         _audioSampleToChunk[sttsoffsetsize++] = _samplesPerChunkAudio[k];
-                        temp_tatalsamples += _samplesPerChunkAudio[k];
+                        mappedSamples += _samplesPerChunkAudio[k];
                     }
                 }
                
@@ -786,9 +784,9 @@ namespace RingToneMaker.ViewModels
                 // When the expanded chunks hold fewer samples than stts reports, chunks with the
                 // last run's count are added. For example, 40 total, 25 mapped and 5 per chunk add
                 // 3 chunks.
-                if (temp_tatalsamples < _totalAudioSamples)
+                if (mappedSamples < _totalAudioSamples)
                 {
-                    int newEntries = (_totalAudioSamples - temp_tatalsamples) / _samplesPerChunkAudio[temp_entryCount - 1];
+                    int newEntries = (_totalAudioSamples - mappedSamples) / _samplesPerChunkAudio[temp_entryCount - 1];
                     temp_entryCount = _firstChunkAudio[temp_entryCount - 1] + newEntries;
 
                     _firstChunkAudio = new int[temp_entryCount];
@@ -818,8 +816,7 @@ namespace RingToneMaker.ViewModels
                 BoxOffset = audioMediaHeaderOffset;
                 locateBox(ref BoxOffset, "stsz");
                 sttsoffsetsize = 0;
-                uint tempOldSTBlAudioSize1 = GetUInt32(_dataBuffer, BoxOffset - 4);
-                _oldSTBLAudioSize += tempOldSTBlAudioSize1;
+                _oldSTBLAudioSize += GetUInt32(_dataBuffer, BoxOffset - 4);
                
                     _audioSampleSize = new int[_totalAudioSamples];
                     for (i = 0; i < _totalAudioSamples; i++)
@@ -838,8 +835,7 @@ namespace RingToneMaker.ViewModels
                 sttsoffsetsize = 0;
                 uint chunkOffsetSize = fourccMatch(BoxOffset, "co64") ? 8u : 4u;
 
-                uint tempOldSTBlAudioSize4 = GetUInt32(_dataBuffer, BoxOffset - 4);
-                _oldSTBLAudioSize += tempOldSTBlAudioSize4;
+                _oldSTBLAudioSize += GetUInt32(_dataBuffer, BoxOffset - 4);
 
                 // get offset table entry count
                 temp_entryCount = GetInt32(_dataBuffer, BoxOffset + 8);
@@ -864,19 +860,18 @@ namespace RingToneMaker.ViewModels
                     sttsoffsetsize = 0;
                     BoxOffset = audioMediaHeaderOffset;
                     locateBox(ref BoxOffset, "ctts");
-                    uint tempOldSTBlAudioSize3 = GetUInt32(_dataBuffer, BoxOffset - 4);
-                    _oldSTBLAudioSize += tempOldSTBlAudioSize3;
+                    _oldSTBLAudioSize += GetUInt32(_dataBuffer, BoxOffset - 4);
 
-                    int temp_entryCount1 = GetInt32(_dataBuffer, BoxOffset + 8);
+                    int cttsEntryCount = GetInt32(_dataBuffer, BoxOffset + 8);
 
-                    if (!TableFits(BoxOffset + 12, temp_entryCount1, 8))
+                    if (!TableFits(BoxOffset + 12, cttsEntryCount, 8))
                     {
                         return false;
                     }
-                    _audioSampleCompositionTime = new int[temp_entryCount1];
-                    _audioSampleCompositionSample = new int[temp_entryCount1];
+                    _audioSampleCompositionTime = new int[cttsEntryCount];
+                    _audioSampleCompositionSample = new int[cttsEntryCount];
 
-                    for (int k = 0; k < temp_entryCount1; k++)
+                    for (int k = 0; k < cttsEntryCount; k++)
                     {
                         _audioSampleCompositionSample[k] = (int)GetUInt32(_dataBuffer, BoxOffset + 12 + sttsoffsetsize);
                         _audioSampleCompositionTime[k] = (int)GetUInt32(_dataBuffer, BoxOffset + 12 + sttsoffsetsize + 4);
@@ -906,20 +901,20 @@ namespace RingToneMaker.ViewModels
 
                 //find which chunk is the first_sample for the edit window in 
                 int tempAudioSampleNo = 0;
-                int temp; 
+                int i; 
 
-                for (temp = 0; temp < _audioSampleToChunk.Length; temp++)
+                for (i = 0; i < _audioSampleToChunk.Length; i++)
                 {
-                    tempAudioSampleNo += _audioSampleToChunk[temp];
+                    tempAudioSampleNo += _audioSampleToChunk[i];
 
                     if (tempAudioSampleNo >= trimmedAudioSampleStart)
                     {
-                        _whichChunkAudioStart = temp;
+                        _whichChunkAudioStart = i;
                         // Sample numbers are 1-based. This finds the first chunk whose cumulative
                         // count reaches the start sample and its position in that chunk. For
                         // example, with 10 samples per chunk and start 25, that is chunk index 2,
                         // position 5.
-                        _samplesRemovedInChunkAudioStart = trimmedAudioSampleStart - (tempAudioSampleNo - _audioSampleToChunk[temp]);
+                        _samplesRemovedInChunkAudioStart = trimmedAudioSampleStart - (tempAudioSampleNo - _audioSampleToChunk[i]);
                         break;
                     }
                 }
@@ -931,16 +926,16 @@ namespace RingToneMaker.ViewModels
                 //find which chunk is the trimmedAudioSampleStop for the edit window out 
                 tempAudioSampleNo = 0;
 
-                for (temp = 0; temp < _audioSampleToChunk.Length; temp++)
+                for (i = 0; i < _audioSampleToChunk.Length; i++)
                 {
-                    tempAudioSampleNo += _audioSampleToChunk[temp];
+                    tempAudioSampleNo += _audioSampleToChunk[i];
 
                     if (tempAudioSampleNo >= trimmedAudioSampleStop)
                     {
-                        _whichChunkAudioStop = temp;
+                        _whichChunkAudioStop = i;
                         // For example, with 10 per chunk and stop 47, that is chunk index 4, with
                         // 7 samples retained.
-                        _samplesRetainedInChunkAudioStop = trimmedAudioSampleStop - (tempAudioSampleNo - _audioSampleToChunk[temp]);
+                        _samplesRetainedInChunkAudioStop = trimmedAudioSampleStop - (tempAudioSampleNo - _audioSampleToChunk[i]);
                         break;
                     }
                 }
@@ -952,16 +947,16 @@ namespace RingToneMaker.ViewModels
                 tempAudioSampleNo = 0;
                 remainingSamplechunk = 0;
 
-                for (temp = 0; temp < _whichChunkAudioStart; temp++)
+                for (i = 0; i < _whichChunkAudioStart; i++)
                 {
-                    tempAudioSampleNo += _audioSampleToChunk[temp];
+                    tempAudioSampleNo += _audioSampleToChunk[i];
                 }
 
                 remainingSamplechunk = _audioSampleToChunk[_whichChunkAudioStart] - _samplesRemovedInChunkAudioStart;
 
-                for (temp = 0; temp < _samplesRemovedInChunkAudioStart; temp++)
+                for (i = 0; i < _samplesRemovedInChunkAudioStart; i++)
                 {
-                    newOffsetStartsz += (UInt32)_audioSampleSize[tempAudioSampleNo + temp];
+                    newOffsetStartsz += (UInt32)_audioSampleSize[tempAudioSampleNo + i];
                 }
 
                 if (remainingSamplechunk > 0)
@@ -1082,29 +1077,29 @@ namespace RingToneMaker.ViewModels
                 newOffsetStartsz = 0;
                 int stopChunkSampleNo = 0;
 
-                for (temp = 0; temp < _whichChunkAudioStop; temp++)
+                for (i = 0; i < _whichChunkAudioStop; i++)
                 {
-                    stopChunkSampleNo += _audioSampleToChunk[temp];
+                    stopChunkSampleNo += _audioSampleToChunk[i];
                 }
 
                
-                for (temp = 0; temp < _samplesRetainedInChunkAudioStop-1; temp++)
+                for (i = 0; i < _samplesRetainedInChunkAudioStop-1; i++)
                 {
-                    newOffsetStartsz += (UInt32)_audioSampleSize[stopChunkSampleNo + temp];
+                    newOffsetStartsz += (UInt32)_audioSampleSize[stopChunkSampleNo + i];
                 }
                
 
                 newOffsetstop += newOffsetStartsz;
 
-                int tempsumsize1 = 0;
-                for (temp = 0; temp < remainingSamplechunk; temp++)
+                int keptFirstChunkSize = 0;
+                for (i = 0; i < remainingSamplechunk; i++)
                 {
-                    tempsumsize1 += _audioSampleSize[tempAudioSampleNo + _samplesRemovedInChunkAudioStart + temp];
+                    keptFirstChunkSize += _audioSampleSize[tempAudioSampleNo + _samplesRemovedInChunkAudioStart + i];
                 }
 
                 //resample audio chunk
                 int p = 0;
-                int sz_cnt = tempAudioSampleNo + _samplesRemovedInChunkAudioStart;
+                int chunkFirstSample = tempAudioSampleNo + _samplesRemovedInChunkAudioStart;
 
                 int m = 0;
                 int x = 0;
@@ -1114,16 +1109,16 @@ namespace RingToneMaker.ViewModels
                 // For every kept sample, _newAudioSampleSize and _offsetAudioStream get the size
                 // and source byte offset in output order. The save methods read the audio from
                 // these.
-                for (temp = 0; temp < remainingSamplechunk; temp++)
+                for (i = 0; i < remainingSamplechunk; i++)
                 {
-                    _newAudioSampleSize[m++] = _audioSampleSize[sz_cnt + temp];
+                    _newAudioSampleSize[m++] = _audioSampleSize[chunkFirstSample + i];
                     _offsetAudioStream[p++] = newOffsetStart;
-                    newOffsetStart += (UInt32)_audioSampleSize[sz_cnt + temp]; //old chunks
+                    newOffsetStart += (UInt32)_audioSampleSize[chunkFirstSample + i]; //old chunks
                 }
 
                 _newFirstChunkAudio[q++] = start++;
                 _newSamplesPerChunkAudio[x++] = remainingSamplechunk;
-                sz_cnt = tempAudioSampleNo + _samplesRemovedInChunkAudioStart + remainingSamplechunk;
+                chunkFirstSample = tempAudioSampleNo + _samplesRemovedInChunkAudioStart + remainingSamplechunk;
 
                 for (int k = 0; k < (_whichChunkAudioStop - _whichChunkAudioStart - 1); k++)
                 {
@@ -1133,14 +1128,14 @@ namespace RingToneMaker.ViewModels
                     _newFirstChunkAudio[q++] = start++;
                     _newSamplesPerChunkAudio[x++] = _audioSampleToChunk[_whichChunkAudioStart + 1 + k];
 
-                    for (temp = 0; temp < _audioSampleToChunk[_whichChunkAudioStart + 1 + k]; temp++)
+                    for (i = 0; i < _audioSampleToChunk[_whichChunkAudioStart + 1 + k]; i++)
                     {
-                        _newAudioSampleSize[m++] = _audioSampleSize[sz_cnt + temp];
+                        _newAudioSampleSize[m++] = _audioSampleSize[chunkFirstSample + i];
                         _offsetAudioStream[p++] = newOffsetStart;
-                        newOffsetStart += (UInt32)_audioSampleSize[sz_cnt + temp]; //old chunks
+                        newOffsetStart += (UInt32)_audioSampleSize[chunkFirstSample + i]; //old chunks
                     }
 
-                    sz_cnt += temp;
+                    chunkFirstSample += i;
                 }
 
                 if (q < _newFirstChunkAudio.Length) //for last chunk
@@ -1150,11 +1145,11 @@ namespace RingToneMaker.ViewModels
 
                 newOffsetStart = _audioChunkOffset[_whichChunkAudioStop];
 
-                for (temp = 0; temp < _samplesRetainedInChunkAudioStop; temp++)
+                for (i = 0; i < _samplesRetainedInChunkAudioStop; i++)
                 {
-                    _newAudioSampleSize[m++] = _audioSampleSize[sz_cnt + temp];
+                    _newAudioSampleSize[m++] = _audioSampleSize[chunkFirstSample + i];
                     _offsetAudioStream[p++] = newOffsetStart;
-                    newOffsetStart += (UInt32)_audioSampleSize[sz_cnt + temp];
+                    newOffsetStart += (UInt32)_audioSampleSize[chunkFirstSample + i];
                 }
 
                 if (x < _newSamplesPerChunkAudio.Length) //for last chunk
@@ -1258,19 +1253,19 @@ namespace RingToneMaker.ViewModels
                     }
                 }
 
-                int temp = 0;
+                int keptFirstChunkSize = 0;
 
                 int i;
                 // Sample numbers are 1-based, hence the -1. The sum is the byte length of the
                 // samples kept from the first chunk.
                 for (i = trimmedAudioSampleStart - 1; i < trimmedAudioSampleStart + remainingSamplechunk - 1; i++)
                 {
-                    temp += _audioSampleSize[i];
+                    keptFirstChunkSize += _audioSampleSize[i];
                 }
 
                 // Writing index 1 assumes the cut spans at least two chunks. With one chunk the
                 // write throws and the method returns false.
-                _newAudioChunkOffset[1] = (UInt64)temp + _newAudioChunkOffset[0];
+                _newAudioChunkOffset[1] = (UInt64)keptFirstChunkSize + _newAudioChunkOffset[0];
 
                 int start = 2;
 
@@ -1323,7 +1318,7 @@ namespace RingToneMaker.ViewModels
                 count = tempOffset;
                 destOffset = tempOffset;
 
-                uint temp = 0;
+                uint durationOffset = 0;
 
                 // This walks the old moov byte by byte and copies each byte to the new box. At
                 // each position it checks for box names whose header fields must change.
@@ -1335,7 +1330,7 @@ namespace RingToneMaker.ViewModels
                         // creation and modification times, timescale). It is patched in
                         // _dataBuffer ahead of count, so the byte copy below carries the new value
                         // over.
-                        temp = count + 20;
+                        durationOffset = count + 20;
 
                         if (RingtoneExt == ".m4r")
                         {
@@ -1343,11 +1338,11 @@ namespace RingToneMaker.ViewModels
                             // multiplying first so no fraction of a second is lost. For example,
                             // 479,232 × 90000 / 48000 = 898,560.
                             _newDurationM4r = (UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio;
-                            InsertUInt32(_dataBuffer, (UInt32)_newDurationM4r, ref temp);
+                            InsertUInt32(_dataBuffer, (UInt32)_newDurationM4r, ref durationOffset);
                         }
                         else
                         {
-                            InsertUInt32(_dataBuffer, (UInt32)((UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio), ref temp);
+                            InsertUInt32(_dataBuffer, (UInt32)((UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio), ref durationOffset);
                         }
                     }
 
@@ -1366,16 +1361,16 @@ namespace RingToneMaker.ViewModels
                     {
                         // tkhd duration lies 24 bytes past the type field, after the track id and
                         // a reserved word.
-                        temp = count + 24;
+                        durationOffset = count + 24;
 
                         if (RingtoneExt == ".m4r")
                         {
                             _newDurationM4r = (UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio;
-                            InsertUInt32(_dataBuffer, (UInt32)_newDurationM4r, ref temp);
+                            InsertUInt32(_dataBuffer, (UInt32)_newDurationM4r, ref durationOffset);
                         }
                         else
                         {
-                            InsertUInt32(_dataBuffer, (UInt32)((UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio), ref temp);
+                            InsertUInt32(_dataBuffer, (UInt32)((UInt64)_newDuration * _timescaleMovie / (UInt64)_timescaleAudio), ref durationOffset);
                         }
                     }
 
@@ -1389,10 +1384,10 @@ namespace RingToneMaker.ViewModels
 
                     if (fourccMatch(count, "mdhd"))
                     {
-                        temp = count + 20;
+                        durationOffset = count + 20;
                         // The media header duration is written in the media timescale, as summed
                         // in BuildNewAudioSampleTable.
-                        InsertUInt32(_dataBuffer, _newAudioDuration, ref temp);
+                        InsertUInt32(_dataBuffer, _newAudioDuration, ref durationOffset);
                     }
 
                     if (fourccMatch(count, "minf"))
@@ -1737,15 +1732,15 @@ namespace RingToneMaker.ViewModels
             trimmedAudioSampleStart = 0;
             trimmedAudioSampleStop = 0;
 
-            double kam1 = 0;
-            double kam2 = 0;
+            double startSampleMs = 0;
+            double stopSampleMs = 0;
 
             // The start is the first sample whose end time reaches start × 1000 ms, moved back by
             // one sample and held at 1 or more. For example, with timescale 44100 and delta 1024
             // (about 23.2 ms) and start 10 s, sample 430 is chosen.
-            while (kam1 < start * 1000)
+            while (startSampleMs < start * 1000)
             {
-                kam1 = ((1000.0 * _audioFramesTimestampTable[trimmedAudioSampleStart]) / _timescaleAudio);
+                startSampleMs = ((1000.0 * _audioFramesTimestampTable[trimmedAudioSampleStart]) / _timescaleAudio);
                 trimmedAudioSampleStart++;
             }
 
@@ -1758,7 +1753,7 @@ namespace RingToneMaker.ViewModels
                 trimmedAudioSampleStart = 1;
             }
 
-            while (kam2 < end * 1000)
+            while (stopSampleMs < end * 1000)
             {
                 // The stop scan also ends at the last sample or at a zero entry, so an end past
                 // the track is clamped.
@@ -1767,7 +1762,7 @@ namespace RingToneMaker.ViewModels
                     break;
                 }
 
-                kam2 = ((1000.0 * _audioFramesTimestampTable[trimmedAudioSampleStop]) / _timescaleAudio);
+                stopSampleMs = ((1000.0 * _audioFramesTimestampTable[trimmedAudioSampleStop]) / _timescaleAudio);
                 trimmedAudioSampleStop++;
             }
 
@@ -1836,27 +1831,27 @@ namespace RingToneMaker.ViewModels
                     using (BinaryReader br = new BinaryReader(FileStreamM4r))
                     {
                         // copy audio stream
-                        int g = 0;
+                        int sampleIndex = 0;
 
                         for (int j = 0; j < _newAudioChunkOffset.Length; j++)
                         {
-                            Int64 nwsz = 0;
+                            Int64 chunkSize = 0;
 
                             // The body runs once per chunk. It seeks to the source offset of the
                             // chunk's first kept sample and reads the chunk's total size in one
                             // go, so the samples of a chunk must be contiguous in the source.
-                            for (br.BaseStream.Seek((long)_offsetAudioStream[g], SeekOrigin.Begin); br.BaseStream.Position < (long)_offsetAudioStream[g] + 1; )
+                            for (br.BaseStream.Seek((long)_offsetAudioStream[sampleIndex], SeekOrigin.Begin); br.BaseStream.Position < (long)_offsetAudioStream[sampleIndex] + 1; )
                             {
                                 for (int h = 0; h < _newSamplesPerChunkAudio[j]; h++)
                                 {
-                                    nwsz += _newAudioSampleSize[g];
-                                    g++;
+                                    chunkSize += _newAudioSampleSize[sampleIndex];
+                                    sampleIndex++;
                                 }
                                 
                                 break;
                             }
 
-                            MDATBuffer = br.ReadBytes((int)nwsz);
+                            MDATBuffer = br.ReadBytes((int)chunkSize);
                             // write input buffer to output stream                           
                             outputStream.Write(MDATBuffer, 0, MDATBuffer.Length);
                         }
@@ -1894,7 +1889,7 @@ namespace RingToneMaker.ViewModels
                     outputStream.Write(_newInitDataBuffer, 0, _newInitDataBuffer.Length);
 
                     //write moov box
-                    outputStream.Seek((long)_sizeFTYP, SeekOrigin.Begin);
+                    outputStream.Seek(_sizeFTYP, SeekOrigin.Begin);
                     outputStream.Write(_newMOOVBox, 0, _newMOOVBox.Length);
 
                     // write free buffer
@@ -1919,23 +1914,23 @@ namespace RingToneMaker.ViewModels
                     using (BinaryReader br = new BinaryReader(FileStreamM4A))
                     {
                         // copy audio stream
-                        int g = 0;
+                        int sampleIndex = 0;
 
                         for (int j = 0; j < _newAudioChunkOffset.Length; j++)
                         {
-                            Int64 nwsz = 0;
+                            Int64 chunkSize = 0;
 
-                            for (br.BaseStream.Seek((long)_offsetAudioStream[g], SeekOrigin.Begin); br.BaseStream.Position < (long)_offsetAudioStream[g] + 1; )
+                            for (br.BaseStream.Seek((long)_offsetAudioStream[sampleIndex], SeekOrigin.Begin); br.BaseStream.Position < (long)_offsetAudioStream[sampleIndex] + 1; )
                             {
                                 for (int h = 0; h < _newSamplesPerChunkAudio[j]; h++)
                                 {
-                                    nwsz += _newAudioSampleSize[g];
-                                    g++;
+                                    chunkSize += _newAudioSampleSize[sampleIndex];
+                                    sampleIndex++;
                                 }                                   
                                 break;
                             }
 
-                            MDATBuffer = br.ReadBytes((int)nwsz);
+                            MDATBuffer = br.ReadBytes((int)chunkSize);
                             // write input buffer to output stream                           
                             outputStream.Write(MDATBuffer, 0, MDATBuffer.Length);
                         }
@@ -2354,9 +2349,9 @@ namespace RingToneMaker.ViewModels
         /// <returns>Success operation status</returns>
         public bool SplitWMA(string inputFilename, string outputFilename, int start, int end)
         {
-            UInt64 _sizeMDAT = 0;
-            UInt64 _MDATDataLen = 0;
-            int x = 0;
+            UInt64 dataObjectSize = 0;
+            UInt64 packetSize = 0;
+            int packetCount = 0;
 
             //Initialize file timestamps for WMA
             _dataBuffer = new byte[40];
@@ -2390,25 +2385,25 @@ namespace RingToneMaker.ViewModels
                             {
                                 // get size of data object
                                 _dataBuffer = br.ReadBytes(4);
-                                _sizeMDAT = (UInt64)BitConverter.ToInt32(_dataBuffer, 0);
+                                dataObjectSize = (UInt64)BitConverter.ToInt32(_dataBuffer, 0);
 
                                 // pakcet count + data Id + sizeof DataObject + reserved
                                 _dataBuffer = br.ReadBytes(20);
 
                                 //get the current packet size from packet header
                                 _dataBuffer = br.ReadBytes(4);
-                                x = BitConverter.ToInt32(_dataBuffer, 0);
+                                packetCount = BitConverter.ToInt32(_dataBuffer, 0);
                                 // Packet size is the data object's payload (size minus its 50-byte
                                 // header) divided by the packet count just read. For example,
                                 // 597,650 bytes over 100 packets gives 5976 bytes per packet.
                                 // Every offset computed below assumes that all packets have this
                                 // one size.
-                                _MDATDataLen = (_sizeMDAT - 50) / (UInt64)x;
+                                packetSize = (dataObjectSize - 50) / (UInt64)packetCount;
                             }
 
                             // calculate new data len with the packet index values and current packet size
 
-                            _wmaDataSizeNew = (UInt64)(_wmaEndPkt - _wmaStartPkt + 1) * _MDATDataLen;
+                            _wmaDataSizeNew = (UInt64)(_wmaEndPkt - _wmaStartPkt + 1) * packetSize;
 
                             //seek to the start of the outputStream stream
                             inputStream.Seek(0, SeekOrigin.Begin);
@@ -2459,9 +2454,9 @@ namespace RingToneMaker.ViewModels
 
                                     // get the file packet size
                                     _dataBuffer = br.ReadBytes(4);
-                                    // x now holds the low word of the original packet count. The
+                                    // packetCount now holds the low word of the original packet count. The
                                     // scan loop below stops after that many packets.
-                                    x = BitConverter.ToInt32(_dataBuffer, 0);
+                                    packetCount = BitConverter.ToInt32(_dataBuffer, 0);
 
                                     // caluclation start packet and end packet size
                                     _dataBuffer = BitConverter.GetBytes(_wmaEndPkt - _wmaStartPkt + 1);
@@ -2529,8 +2524,8 @@ namespace RingToneMaker.ViewModels
                             outputStream.Write(br.ReadBytes(6), 0, 6);
 
                             // calculate the position of start and end packet in input stream - for later use in the loop
-                            UInt64 startPkt = _wmaHeaderSize + 50 + ((UInt64)_wmaStartPkt) * _MDATDataLen;
-                            UInt64 endPkt = _wmaHeaderSize + 50 + ((UInt64)_wmaEndPkt + 1) * _MDATDataLen;
+                            UInt64 startPkt = _wmaHeaderSize + 50 + ((UInt64)_wmaStartPkt) * packetSize;
+                            UInt64 endPkt = _wmaHeaderSize + 50 + ((UInt64)_wmaEndPkt + 1) * packetSize;
                             //go to the start of the data object
                             inputStream.Seek((long)_wmaHeaderSize + 50, SeekOrigin.Begin);
 
@@ -2538,15 +2533,15 @@ namespace RingToneMaker.ViewModels
                             // audio WMA frame has 162 frames, with the next byte indicating padding value
                             for (int j = 0; j < 162; j++)
                             {
-                                if (j == x)
+                                if (j == packetCount)
                                 {                             
                                     break;
                                 }
 
                                 // Packets of 5976 bytes keep their presentation time at byte 23 as
                                 // 4 bytes. Every other size is read with a 2-byte time at byte 24
-                                // and skips _MDATDataLen - 26 bytes.
-                                if (_MDATDataLen == 5976)
+                                // and skips packetSize - 26 bytes.
+                                if (packetSize == 5976)
                                 {
                                     // read leftallign, presentationTime
                                     br.ReadBytes(23);
@@ -2565,8 +2560,8 @@ namespace RingToneMaker.ViewModels
                                         _dataBuffer = br.ReadBytes(2);
                                         _presentationTime[j] = (UInt32)BitConverter.ToInt16(_dataBuffer, 0);
 
-                                        // skip the frame: fixed size of _MDATDataLen
-                                        br.ReadBytes((int)_MDATDataLen - 26);
+                                        // skip the frame: fixed size of packetSize
+                                        br.ReadBytes((int)packetSize - 26);
                                     }
                                     catch (Exception)
                                     {
@@ -2581,7 +2576,7 @@ namespace RingToneMaker.ViewModels
                             // write the packet frames
                             for (int i = 0; i < _wmaEndPkt - _wmaStartPkt + 1; i++)
                             {
-                                if (_MDATDataLen == 5976)
+                                if (packetSize == 5976)
                                 {
                                     // copy left align
                                     outputStream.Write(br.ReadBytes(6), 0, 6);
@@ -2598,7 +2593,7 @@ namespace RingToneMaker.ViewModels
                                     br.ReadByte();
                                     // The padding byte becomes the low byte of i + 1. In the other
                                     // packet layout below it is i.
-                                    _dataBuffer = BitConverter.GetBytes((int)i + 1);
+                                    _dataBuffer = BitConverter.GetBytes(i + 1);
                                     outputStream.Write(_dataBuffer, 0, 1);
 
                                     // copy error correction and packet header
@@ -2629,7 +2624,7 @@ namespace RingToneMaker.ViewModels
                                         outputStream.Write(br.ReadBytes(5), 0, 5);
 
                                         // calculate the new padding value
-                                        _dataBuffer = BitConverter.GetBytes((int)i);
+                                        _dataBuffer = BitConverter.GetBytes(i);
                                         outputStream.Write(_dataBuffer, 0, 1);
 
                                         // read old padding values, we don't need them
@@ -2645,7 +2640,7 @@ namespace RingToneMaker.ViewModels
 
                                         // copy audio payload as is until compressed bytes
                                         br.ReadBytes(2);
-                                        outputStream.Write(br.ReadBytes((int)_MDATDataLen - 26), 0, (int)_MDATDataLen - 26);
+                                        outputStream.Write(br.ReadBytes((int)packetSize - 26), 0, (int)packetSize - 26);
                                     }
                                     catch (Exception)
                                     {
@@ -2665,7 +2660,7 @@ namespace RingToneMaker.ViewModels
 
         public bool SplitM4A_M4R(string inputFilename, string outputFilename, int start, int end)
         {
-            int sttsoffsetsize = 0;
+            int moovSize = 0;
 
             using (IsolatedStorageFile appStorage = IsolatedStorageFile.GetUserStoreForApplication())
             {
@@ -2706,11 +2701,11 @@ namespace RingToneMaker.ViewModels
                             return false;
                         }
 
-                        input.BaseStream.Seek((long)_sizeFTYP, SeekOrigin.Begin);
+                        input.BaseStream.Seek(_sizeFTYP, SeekOrigin.Begin);
 
                         if (RingtoneExt == ".m4r")
                         {
-                            byte[] temp = input.ReadBytes(4);
+                            byte[] mdatBuffer = input.ReadBytes(4);
                             byte[] type_byte = input.ReadBytes(4);
 
                             if (((type_byte[0] != 'm') || (type_byte[1] != 'd')) || ((type_byte[2] != 'a') || (type_byte[3] != 't')))
@@ -2720,17 +2715,17 @@ namespace RingToneMaker.ViewModels
 
                             // M4R input is expected in the layout ftyp, mdat, moov, so moov is
                             // found past the mdat size.
-                            _sizeMDAT = GetUInt32(temp, 0);
+                            _sizeMDAT = GetUInt32(mdatBuffer, 0);
                             // moov box is placed after mdat box
                             input.BaseStream.Seek(_sizeFTYP + (long)_sizeMDAT, SeekOrigin.Begin);
 
                             byte[] moovBuffer = input.ReadBytes(4);
-                            sttsoffsetsize = GetInt32(moovBuffer, 0);
+                            moovSize = GetInt32(moovBuffer, 0);
 
                             // A moov size below 8 cannot hold its own header, and one past the
                             // file end cannot be read in full. A negative size from GetInt32 also
                             // fails here.
-                            if (sttsoffsetsize < 8 || sttsoffsetsize > input.BaseStream.Length - (_sizeFTYP + (long)_sizeMDAT))
+                            if (moovSize < 8 || moovSize > input.BaseStream.Length - (_sizeFTYP + (long)_sizeMDAT))
                             {
                                 return false;
                             }
@@ -2740,42 +2735,42 @@ namespace RingToneMaker.ViewModels
 
                             // _dataBuffer holds the whole moov including its 8-byte header. All
                             // box offsets used by the parser are relative to it.
-                            _dataBuffer = input.ReadBytes(sttsoffsetsize);
+                            _dataBuffer = input.ReadBytes(moovSize);
                         }
                         else
                         {
                             // M4A input is expected in the layout ftyp, moov, free, optional
                             // second free, mdat.
-                            byte[] moovBuffer1 = input.ReadBytes(4);
-                            sttsoffsetsize = GetInt32(moovBuffer1, 0);
+                            byte[] moovBuffer = input.ReadBytes(4);
+                            moovSize = GetInt32(moovBuffer, 0);
 
-                            if (sttsoffsetsize < 8 || sttsoffsetsize > input.BaseStream.Length - _sizeFTYP)
+                            if (moovSize < 8 || moovSize > input.BaseStream.Length - _sizeFTYP)
                             {
                                 return false;
                             }
 
-                            input.BaseStream.Seek((long)_sizeFTYP, SeekOrigin.Begin);
+                            input.BaseStream.Seek(_sizeFTYP, SeekOrigin.Begin);
 
-                            _dataBuffer = input.ReadBytes(sttsoffsetsize);
+                            _dataBuffer = input.ReadBytes(moovSize);
 
                             // moov box is followed by free box
-                            input.BaseStream.Seek(sttsoffsetsize + _sizeFTYP, SeekOrigin.Begin);
+                            input.BaseStream.Seek(moovSize + _sizeFTYP, SeekOrigin.Begin);
                             byte[] freeBuffer = input.ReadBytes(4);
 
                             _sizeFree = GetInt32(freeBuffer, 0);
 
-                            if (_sizeFree < 0 || _sizeFree > input.BaseStream.Length - (sttsoffsetsize + _sizeFTYP))
+                            if (_sizeFree < 0 || _sizeFree > input.BaseStream.Length - (moovSize + _sizeFTYP))
                             {
                                 return false;
                             }
 
                             _FreeBuffer = new byte[_sizeFree];
-                            input.BaseStream.Seek(sttsoffsetsize + _sizeFTYP, SeekOrigin.Begin);
+                            input.BaseStream.Seek(moovSize + _sizeFTYP, SeekOrigin.Begin);
 
                             _FreeBuffer = input.ReadBytes(_sizeFree);
 
                             // check if one more freee box is exists
-                            input.BaseStream.Seek(sttsoffsetsize + _sizeFTYP + _sizeFree, SeekOrigin.Begin);
+                            input.BaseStream.Seek(moovSize + _sizeFTYP + _sizeFree, SeekOrigin.Begin);
 
                             freeBuffer = input.ReadBytes(8);
 
@@ -2785,23 +2780,23 @@ namespace RingToneMaker.ViewModels
                             {
                                 _sizeFree2 = GetInt32(freeBuffer, 0);
 
-                                if (_sizeFree2 < 0 || _sizeFree2 > input.BaseStream.Length - (sttsoffsetsize + _sizeFTYP + _sizeFree))
+                                if (_sizeFree2 < 0 || _sizeFree2 > input.BaseStream.Length - (moovSize + _sizeFTYP + _sizeFree))
                                 {
                                     return false;
                                 }
 
-                                input.BaseStream.Seek(sttsoffsetsize + _sizeFTYP + _sizeFree, SeekOrigin.Begin);
+                                input.BaseStream.Seek(moovSize + _sizeFTYP + _sizeFree, SeekOrigin.Begin);
 
                                 _FreeBuffer2 = new byte[_sizeFree2];
                                 _FreeBuffer2 = input.ReadBytes(_sizeFree2);
 
-                                input.BaseStream.Seek(sttsoffsetsize + _sizeFTYP + _sizeFree + _sizeFree2, SeekOrigin.Begin);
+                                input.BaseStream.Seek(moovSize + _sizeFTYP + _sizeFree + _sizeFree2, SeekOrigin.Begin);
 
                                 _isFreeBuffer2 = true;
                             }
                             else
                             {
-                                input.BaseStream.Seek(sttsoffsetsize + _sizeFTYP + _sizeFree, SeekOrigin.Begin);
+                                input.BaseStream.Seek(moovSize + _sizeFTYP + _sizeFree, SeekOrigin.Begin);
                                 _isFreeBuffer2 = false;
                             }
 
@@ -2822,7 +2817,7 @@ namespace RingToneMaker.ViewModels
 
                             _MDATBuffer = new byte[_sizeMDAT];
 
-                            input.BaseStream.Seek(sttsoffsetsize + _sizeFTYP + _sizeFree, SeekOrigin.Begin);
+                            input.BaseStream.Seek(moovSize + _sizeFTYP + _sizeFree, SeekOrigin.Begin);
                             _MDATBuffer = input.ReadBytes((int)_sizeMDAT);
                         }
 
@@ -2874,7 +2869,7 @@ namespace RingToneMaker.ViewModels
         public bool SplitAAC(string inputFilename, string outputFilename, int start, int end)
         {
             long StartBytePos = 0;
-            long EndBytePos = 0;
+            long CutByteLength = 0;
             bool retVal = false;
 
             // The cut is measured in frames at a fixed 43 per second (44100 / 1024 is about 43.07).
@@ -2894,11 +2889,11 @@ namespace RingToneMaker.ViewModels
             }
 
            
-            // EndBytePos is the byte length of the cut, not an end position. It is used as the
+            // CutByteLength is the byte length of the cut, not an end position. It is used as the
             // read count after seeking to StartBytePos.
             for (int i = startFrm; i < endFrm; i++)
             {
-              EndBytePos += _frameLength[i];
+              CutByteLength += _frameLength[i];
             }
 
             using (IsolatedStorageFile appStorage = IsolatedStorageFile.GetUserStoreForApplication())
@@ -2910,7 +2905,7 @@ namespace RingToneMaker.ViewModels
                 {
                     using (BinaryReader input = new BinaryReader(inputStream))
                     {
-                        outputStream.Write(input.ReadBytes((int)EndBytePos), 0, (int)EndBytePos);
+                        outputStream.Write(input.ReadBytes((int)CutByteLength), 0, (int)CutByteLength);
                     }
                 }
 
@@ -2929,7 +2924,7 @@ namespace RingToneMaker.ViewModels
         private int AACFrameCount(string inputFilename)
         {
             _frameLength = new List<int>();
-            int cnt = 0;
+            int frameCount = 0;
 
             using (IsolatedStorageFile appStorage = IsolatedStorageFile.GetUserStoreForApplication())
             {
@@ -2951,17 +2946,17 @@ namespace RingToneMaker.ViewModels
                                 string ch2 = Convert.ToString(input.ReadByte(), 2).PadLeft(8, '0');
 
                                 string subStr = "00" + ch1 + ch2.Substring(0, 3);
-                                int temp = Convert.ToInt32(subStr, 2);
+                                int frameLength = Convert.ToInt32(subStr, 2);
 
-                                _frameLength.Add(temp);
-                                cnt++;
+                                _frameLength.Add(frameLength);
+                                frameCount++;
                             }
                         }
                     }
                 }
             }
 
-            return cnt;
+            return frameCount;
         }
     }
 }
